@@ -1,0 +1,16 @@
+namespace SimpleJSON
+{
+    /// <summary>
+    /// These numbers are written into binary JSON data, so changing them breaks data already saved.
+    /// </summary>
+    public enum JSONBinaryTag
+    {
+        Array = 1,
+        Class = 2,
+        Value = 3,
+        IntValue = 4,
+        DoubleValue = 5,
+        BoolValue = 6,
+        FloatValue = 7
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// No members; attaching it changes no behaviour.
+/// </summary>
+public class TestScript : MonoBehaviour {
+}
