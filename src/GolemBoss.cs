@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
-using Evtebex.Scripts.Controllers;
 
 /// <summary>
 /// Boss that stands on the tunnel floor and shows one random weak spot at a time. It picks an
@@ -266,7 +265,7 @@ public class GolemBoss : Boss
         }
     }
 
-    private void AfterDestroy()
+    protected override void AfterDestroy()
     {
         foreach (AimObject iter in aimListObject)
         {

@@ -61,6 +61,7 @@ public class MainPathController : MonoBehaviour
         mainFlowController.startPlayLevel += startGameAndCanCreate;
         mainFlowController.offTunnelCycle += ExitTunnelCycle;
         StartCoroutine(checkImportantObject());
+        CalculatePathDistances();
         this.AllPathDistanceWithOutLoops = this.AllPathDistance;
     }
 
@@ -746,7 +747,27 @@ public class MainPathController : MonoBehaviour
 
     void EditModeUpdate()
     {
+        // In play mode the lengths are computed once by Init, because cycle tunnels then grow
+        // AllPathDistance.
+        if (!Application.isPlaying)
+        {
+            CalculatePathDistances();
+        }
+    }
 
+    /// <summary>
+    /// Each set starts where the previous ones end; the totals sum every set's length and time.
+    /// </summary>
+    void CalculatePathDistances()
+    {
+        AllPathDistance = 0;
+        AllAroundTime = 0;
+        foreach (TunnelSet _set in AllTunnelSets)
+        {
+            _set.CalculateDistanceAndTime(AllPathDistance);
+            AllPathDistance += _set.pathDistance;
+            AllAroundTime += _set.aroundTime;
+        }
     }
 
     void OnDestroy()

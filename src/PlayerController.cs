@@ -476,11 +476,11 @@ public class PlayerController : MonoBehaviour
                 break;
         }
         Tunnel nextNodeTunnel = _ObjectFolower.objectThatIFolow.returnNextTunnel();
-        // The tunnel picture is shown only when the next tunnel is a Road set of a different type
+        // The tunnel picture is shown only when the next tunnel is short and of a different type
         // than the current one.
         if (nextNodeTunnel.mySet.type != set.type)
         {
-            if (nextNodeTunnel.mySet.type == MainPathController.TunnelSet.tunnelType.Road)
+            if (nextNodeTunnel.mySet.type == MainPathController.Tunnels.shortTunnel)
             {
                 mainFlowController.centerImageNotification(1, NotificationController.centerNoteImageType.tunnel);
             }

@@ -1,4 +1,3 @@
-using Evtebex.Scripts.Controllers;
 using System.Collections;
 using UnityEngine;
 
