@@ -18,6 +18,7 @@ namespace UnityEngine
 		public float volume { get; set; } = 1;
 		public float pitch { get; set; } = 1;
 		public bool loop, mute, playOnAwake = true;
+		internal override void EngineAwake() { if (playOnAwake && clip != null) Play(); }
 		bool playing, paused;
 		float startT, offset;
 

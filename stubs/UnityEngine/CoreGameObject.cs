@@ -50,6 +50,8 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type t)
 		{
+			foreach (RequireComponent req in t.GetCustomAttributes(typeof(RequireComponent), true))
+				if (GetComponent(req.type) == null) AddComponent(req.type);
 			if (typeof(Transform).IsAssignableFrom(t))
 			{
 				// A RectTransform takes the place of the plain Transform, keeping its pose and hierarchy.

@@ -77,6 +77,7 @@ namespace UnityEngine
 			coroutines.Clear(); invokes.Clear(); Exceptions.Clear();
 			pendingScene = null; CurrentScene = null; PendingClick = null; fixedAccum = 0; inFrame = false; loading = 0;
 			Time.Restart();
+			Physics.Reset();
 		}
 
 		public static void Frame()

@@ -6,7 +6,7 @@ namespace UnityEngine.UI
 	{
 		public Color color { get; set; } = Color.white;
 		public Material material;
-		public RectTransform rectTransform => transform as RectTransform ?? GetComponent<RectTransform>();
+		public RectTransform rectTransform => transform as RectTransform;
 	}
 
 	public abstract class MaskableGraphic : Graphic { }

@@ -1,0 +1,5 @@
+public static class GameScene
+{
+	public static void Build() { }
+	public static void Play(string[] args) { }
+}

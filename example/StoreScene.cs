@@ -1,0 +1,5 @@
+public static class StoreScene
+{
+	public static void Build() { }
+	public static void Play(string[] args) { }
+}
