@@ -14,9 +14,12 @@ public static class Kit
 	public static Action<string> Output = Console.WriteLine;
 	public static void Say(string line) { Output(line); }
 
+	static bool hooked;
 	/// <summary>Prints sounds started, scene loads and the scripts' own log lines.</summary>
 	public static void Hook()
 	{
+		if (hooked) return;
+		hooked = true;
 		AudioSource.Started += (source, clip) => Say("  sound: " + (clip != null ? clip.name : "(none)") + " [" + source.name + "]");
 		Host.SceneLoaded = name => Say("scene loaded: " + name);
 		Host.Log = line => Say("  log: " + line);
