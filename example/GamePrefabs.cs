@@ -26,9 +26,10 @@ public static class GamePrefabs
 	/// </summary>
 	static readonly string[][] Levels = {
 		new[] { "Surface|startTunnel_stone|1|30|label=Level 1: Stone Caves|",
-			"Upper Caves|mediumTunnel_stone|3|40|name|Stone_GrayStatic_10m Random 1 1;BonusFuel Random 1 1;BonusGaika Random 1 2;Sign1 Sign 0 1;StolbStone TubeRotation 0 1",
+			"Upper Caves|mediumTunnel_stone|2|40|name|Stone_GrayStatic_10m Random 1 1;BonusFuel Random 1 1;BonusGaika Random 1 2;Sign1 Sign 0 1;StolbStone TubeRotation 0 1",
+			"Fork|mediumTunnel_stone|1|40|name|BonusFuel Random 1 1;Stone_GrayStatic_10m Random 1 1",
 			"Narrow Pass|shortTunnel_stone|2|35|name|CrystalStatic_10m Wall_Up 1 1;BonusRepair Random 1 1;StoneAimObject Wall_UpCenter 1 1",
-			"Rockfall|longTunnel_stone|2|45|note=Danger|Stone_GrayDynamic_10m Random 1 1;Bomb Random 1 1;BonusFuel Random 1 1;BonusRocket Random 0 1;Wheel CenterEndObjectUpisForward 0 1;StolbPipes TubeRotationAtStart 0 1;StoneAimObject Wall_UpCenter 1 1",
+			"Rockfall|longTunnel_stone|2|45|note=Danger|Stone_GrayDynamic_10m Random 1 1;Bomb Random 1 1;BonusFuel Random 1 1;BonusRocket Random 1 1;Wheel CenterEndObjectUpisForward 0 1;StolbPipes TubeRotationAtStart 0 1;StoneAimObject Wall_UpCenter 1 1",
 			"Brain Lair|mediumTunnel_stone|2|30|label=The Belly Brain!,stop,boss|BellyBrain CenterEndObjectUpisForward 1 1",
 			"Way Out|mediumTunnel_stone|2|40|name|BonusGaika Random 2 3;BonusFuel Random 1 1",
 			"Landing Site|endTunnel_stone|1|30|label=Landing site|" },
@@ -46,9 +47,9 @@ public static class GamePrefabs
 			"Cooling|mediumTunnel_lava|2|40|name|BonusGaika Random 2 3;BonusFuel Random 1 1",
 			"Landing Site|endTunnel_lava|1|30|label=Landing site|" },
 		new[] { "Gorge|startTunnel_stone|1|30|label=Level 4: Rain Drop|",
-			"Wet Caves|mediumTunnel_stone|2|45|name|Water Random 1 1;BonusFuel Random 1 1;BonusGaika Random 1 2;BonusRepair Random 0 1",
-			"Chase|longTunnel_stone|1|45|label=Catch the Rain Drop!,cycle,boss,straight|RainDropBoss CenterEndObjectUpisForward 1 1",
-			"Still Water|mediumTunnel_stone|2|40|name|BonusGaika Random 2 3;BonusFuel Random 1 1",
+			"Wet Caves|mediumTunnel_stone|3|45|name|Water Random 1 1;BonusFuel Random 1 1;BonusGaika Random 1 2;BonusRepair Random 0 1",
+			"Chase|mediumTunnel_stone|1|45|label=Catch the Rain Drop!,cycle,boss,straight|RainDropBoss CenterEndObjectUpisForward 1 1",
+			"Still Water|mediumTunnel_stone|2|40|name|BonusGaika Random 2 3;BonusFuel Random 2 2",
 			"Landing Site|endTunnel_stone|1|30|label=Landing site|" },
 		new[] { "Junction|startTunnel_pipes|1|30|label=Level 5: The Loop|",
 			"Sewer|mediumTunnel_pipes|2|45|name|Stone_GrayStatic_10m Random 1 1;BonusFuel Random 1 1;BonusGaika Random 1 1",
@@ -233,10 +234,10 @@ public static class GamePrefabs
 			}
 
 		foreach (var (n, size) in new[] { ("Stone_GrayStatic_10m", 5f), ("Stone_GrayStatic_20m", 8f), ("CrystalStatic_10m", 2.5f), ("CrystalStaticLR_10m", 2.5f),
-			("StolbStone", 2.5f), ("StolbPipes", 2f), ("StolbPipesX2", 2f), ("Sign1", 3f), ("Sign2", 3f), ("Sign3", 3f), ("SignDino", 4f), ("Wheel", 7f) })
+			("StolbStone", 2.5f), ("StolbPipes", 2f), ("StolbPipesX2", 2f), ("Sign1", 3f), ("Sign2", 3f), ("Sign3", 3f), ("SignDino", 4f), ("Wheel", 6f) })
 			Thing(n, n.StartsWith("Stolb") ? V(size, 10, size) : n == "Wheel" ? V(size, 1, size) : n.StartsWith("Crystal") ? V(size, 7, size) : Vector3.one * size);
 		foreach (var n in new[] { "Stone_GrayDynamic_10m", "Stone_Lava1Dynamic_10m", "Stone_Lava2Dynamic_20m", "Acid" })
-			Thing(n, Vector3.one * (n == "Acid" ? 1 : n.EndsWith("20m") ? 6 : 4), go =>
+			Thing(n, Vector3.one * (n == "Acid" ? 0.6f : n.EndsWith("20m") ? 6 : 4), go =>
 			{
 				go.Add<Rigidbody>(b => { b.useGravity = false; b.mass = 50; b.drag = 0.3f; b.angularDrag = 0.5f; });
 				if (n == "Acid") go.Add<OffObjectAfterTime>(o => o.time = 4);
@@ -245,7 +246,7 @@ public static class GamePrefabs
 		Thing("StoneAimObject", Vector3.one * 4, go => Aim(go, 2, true, false));
 		Bomb("Bomb", 6, 20);
 		Bomb("BombStatic", 6, 20);
-		Bomb("WaterBomb", 8, 4);
+		Bomb("WaterBomb", 8, 3);
 		foreach (var (n, type, count) in new[] { ("BonusRepair", Bonus.bonusType.health, 25f), ("BonusFuel", Bonus.bonusType.fuel, 15f),
 			("BonusGaika", Bonus.bonusType.nut, 3f), ("BonusRocket", Bonus.bonusType.rocket, 2f) })
 			Thing(n, Vector3.zero, go => { go.Add<SphereCollider>(c => { c.isTrigger = true; c.radius = 3; }); go.Add<Bonus>(b => { b.BonusType = type; b.Count = count; }); });
@@ -322,11 +323,11 @@ public static class GamePrefabs
 			var stream = Kit.Obj("WaterStream", tank.transform);
 			go.Add<RainDropBoss>(b =>
 			{
-				BossParts(b, 3, "rain drop");
+				BossParts(b, 2, "rain drop");
 				b.body = body.transform; b.tank = tank.transform; b.WaterStream = stream.transform;
 				b.aim = Kit.Obj("Muzzle", tank.transform, V(0, 3, 0)).transform;
 				b.WaterStreamParticles = stream.Add<ParticleSystem>(p => p.playOnAwake = false);
-				b.aimObject = Aim(Kit.Obj("WeakSpot", body.transform, V(0, 2, 0)), 5, false, true);
+				b.aimObject = Aim(Kit.Obj("WeakSpot", body.transform, V(0, 2, 0)), 4, false, true);
 				b.animator = go.Add<Animator>(a => a.enabled = false);
 				b.aimObjectForBarrel = Kit.Obj("BarrelAim", go.transform, V(0, 0, -30)).transform;
 				b.FireWater = Kit.Audio(go, "water shot");

@@ -207,8 +207,8 @@ public class Landing : MonoBehaviour {
 		// The level-open target is set before the reward is added and progress is saved, so the
 		// window's next action leads to the following scene.
 		lOpen.levelname = mainFlowController.mainPathController.NextScene;
-		DataSave.AddMoney(mainFlowController.playerController.LevelEndScore + mainFlowController.playerController.Nuts);
 		mainFlowController.SaveMoneyAndLevel();
+		DataSave.AddMoney(mainFlowController.playerController.LevelEndScore + mainFlowController.playerController.Nuts);
 		if(MusicByType.currentMusicByType!=null)
 			MusicByType.currentMusicByType.Play(MusicByType.musicTypes.victory);
 		
