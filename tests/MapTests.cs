@@ -38,6 +38,7 @@ public class MapTests : GameTest
 		Assert.Equal(-24f, M.map.mapTransform.localPosition.x, 2);
 		Assert.True(M.next.Hide);
 		Assert.Equal("scroll_off", M.next.GetComponent<Image>().sprite.name);
+		Assert.False(M.next.GetComponent<Collider>().enabled);
 		Assert.False(ArrowShown);
 		M.Previous(); M.Previous(); M.Previous(); M.Previous();
 		Assert.Equal(0, M.map.currentIndex);
@@ -45,6 +46,9 @@ public class MapTests : GameTest
 		Assert.False(M.next.Hide);
 		Assert.Equal("scroll_on", M.next.GetComponent<Image>().sprite.name);
 		Assert.True(ArrowShown);
+		M.Next();
+		Assert.False(M.previous.Hide);
+		Assert.True(M.previous.GetComponent<Collider>().enabled);
 
 		M.LookAt(M.levels[1], "look at Level 2", 1.4f);
 		Assert.True(M.cutscenes[1].isPlaying);
@@ -60,6 +64,8 @@ public class MapTests : GameTest
 	public void UpgradeShop_LookActBuy_TakesTheNuts_AndShowsTheNewGrade()
 	{
 		Shop(25);
+		Assert.Equal(M.mover.PointIn.position, M.rig.transform.position);
+		Assert.True(View.Seen(M.toMap));
 		var fuel = M.upgrades[0];
 		M.LookAt(fuel.SMarkerMain, "look at Fuel", 0.5f);
 		Assert.EndsWith("Lv.0", fuel.TextDescription.text);

@@ -13,17 +13,23 @@ public class MarkerTests : GameTest
 		Host.Build(() => gaze = new Gaze(null, Vector3.zero));
 	}
 
-	static T Make<T>(float x, bool fill, System.Action<T> set = null) where T : Marker
+	static SimpleMarker Simple(float x, bool fill, System.Action<SimpleMarker> set = null)
 	{
-		T m = null;
+		SimpleMarker m = null;
 		Host.Build(() =>
 		{
-			if (typeof(T) != typeof(SimpleMarker)) { m = View.Marker<SimpleMarkerForUIImage>(null, "UI", new Vector3(x, 0, 5)) as T; if (set != null) set(m); return; }
 			var go = Kit.Obj("Simple", null, new Vector3(x, 0, 5));
 			go.Add<BoxCollider>(c => { c.isTrigger = true; c.size = new Vector3(1, 1, 0.1f); });
 			if (fill) Kit.Visual("Fill", go.transform).Add<ScrollImageSimple>();
 			m = go.Add(set);
 		});
+		return m;
+	}
+
+	static SimpleMarkerForUIImage UI(float x, System.Action<SimpleMarkerForUIImage> set)
+	{
+		SimpleMarkerForUIImage m = null;
+		Host.Build(() => set(m = View.Marker<SimpleMarkerForUIImage>(null, "UI", new Vector3(x, 0, 5))));
 		return m;
 	}
 
@@ -69,9 +75,9 @@ public class MarkerTests : GameTest
 	{
 		Empty();
 		int once = 0, looped = 0, bare = 0;
-		var a = Make<SimpleMarker>(-3, true);
-		var b = Make<SimpleMarker>(0, true, m => m.loop = true);
-		var c = Make<SimpleMarker>(3, false);
+		var a = Simple(-3, true);
+		var b = Simple(0, true, m => m.loop = true);
+		var c = Simple(3, false);
 		a.markerAction += () => once++;
 		b.markerAction += () => looped++;
 		c.markerAction += () => bare++;
@@ -92,8 +98,8 @@ public class MarkerTests : GameTest
 	{
 		Empty();
 		int inS = 0, inU = 0;
-		var s = Make<SimpleMarker>(-2, true, m => m.dist = 0.2f);
-		var u = Make<SimpleMarkerForUIImage>(2, true, m => m.dist = 0.2f);
+		var s = Simple(-2, true, m => m.dist = 0.2f);
+		var u = UI(2, m => m.dist = 0.2f);
 		s.markerIn += () => inS++;
 		u.markerIn += () => inU++;
 		Look(s, 0.5f, 0.4f);
@@ -115,7 +121,7 @@ public class MarkerTests : GameTest
 	{
 		Empty();
 		int fired = 0;
-		var u = Make<SimpleMarkerForUIImage>(0, true, m => m.doesNotWork = true);
+		var u = UI(0, m => m.doesNotWork = true);
 		u.markerAction += () => fired++;
 		Look(u, 1.5f);
 		Assert.Equal(1, u.image.fillAmount);

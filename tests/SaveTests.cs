@@ -28,11 +28,11 @@ public class SaveTests : GameTest
 		Assert.Contains("<maxCompletedLevel>0</maxCompletedLevel>", PlayerPrefs.GetString("dataTest"));
 		DataSave.AddMoney(30);
 		Buy(T.health, 1);
-		DataSave.SetLevelFinished(3);
+		DataSave.SetLevelFinished(1);
 		DataSave.SaveMaxDistance(250);
 		Restart();
 		Assert.False(DataSave.isFirstPlay());
-		Assert.Equal(3, DataSave.GetLevelFinished());
+		Assert.Equal(1, DataSave.GetLevelFinished());
 		Assert.Equal(20, DataSave.GetMoney());
 		Assert.Equal(new[] { 0, 0, 1, 0 }, DataSave.data.upgrades);
 		Assert.Equal(250, DataSave.GetMaxDistance());

@@ -35,7 +35,7 @@ public class StoreTests : GameTest
 		Assert.Equal("Please, purchase to unlock the unlimited version.", S.prebuyText.text);
 		Assert.True(B.registerPanel.activeSelf);
 		B.Buy();
-		Assert.Contains("log: Purchase cancelled: full_game", Output);
+		Assert.Contains("  log: Purchase cancelled: full_game", lines);
 		Unpaid("$4.99");
 		B.Restore();
 		Assert.Contains("log: Transactions restored.", Output);
@@ -56,11 +56,12 @@ public class StoreTests : GameTest
 		Unpaid("$4.99");
 		Assert.Equal("Please, buy full version to continue.", S.prebuyText.text);
 		B.Buy();
-		Assert.Contains("log: Purchase cancelled: full_game", Output);
+		Assert.Contains("  log: Purchase cancelled: full_game", lines);
 		int loads = lines.Count(l => l == "scene loaded: store");
 		Unibill.Unibiller.CompletePurchaseForTest("full_game", "{\"json\":\"{\\\"orderId\\\":\\\"GPA.1\\\"}\"}");
 		S.Run("server answer", 1f);
-		Assert.Contains("log: Purchase OK: full_game", Output);
+		Assert.Contains("  log: Full game has now been purchased 1 times.", lines);
+		Assert.Equal(0, Unibill.Unibiller.GetPurchaseCount(Unibill.Unibiller.GetPurchasableItemById("full_game")));
 		Assert.Equal(loads, lines.Count(l => l == "scene loaded: store"));
 		Unpaid("$4.99");
 	}

@@ -135,18 +135,19 @@ namespace UnityEngine
 
             var old = pairs;
             pairs = now;
-            foreach (var p in now)
-            {
-                bool was = old.TryGetValue(p.Key, out bool oldTrigger) && oldTrigger == p.Value;
-                if (p.Value) Trigger(p.Key, was ? "OnTriggerStay" : "OnTriggerEnter");
-                else if (!was) Collide(p.Key, "OnCollisionEnter", true);
-            }
+            // Pairs that ended are told first, so a gaze moving straight on leaves one marker before entering the next.
             foreach (var p in old)
             {
                 if (!p.Key.Item1.live || !p.Key.Item2.live) continue; // gone or switched off: dropped silently
                 if (now.TryGetValue(p.Key, out bool t) && t == p.Value) continue;
                 if (p.Value) Trigger(p.Key, "OnTriggerExit");
                 else Collide(p.Key, "OnCollisionExit", false);
+            }
+            foreach (var p in now)
+            {
+                bool was = old.TryGetValue(p.Key, out bool oldTrigger) && oldTrigger == p.Value;
+                if (p.Value) Trigger(p.Key, was ? "OnTriggerStay" : "OnTriggerEnter");
+                else if (!was) Collide(p.Key, "OnCollisionEnter", true);
             }
         }
 
