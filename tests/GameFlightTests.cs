@@ -49,7 +49,8 @@ public class GameFlightTests : LevelTest
 		var notes = new HashSet<string>();
 		var speeds = new Dictionary<string, float>();
 		var fogs = new Dictionary<string, float>();
-		float skyGoneAt = -1;
+		float skyGoneAt = -1, fuel = P.Fuel;
+		int drops = 0;
 		bool shook = false, fogTurned = true;
 		var fog = Object.FindObjectOfType<FakeFog>().transform;
 		Assert.Same(Path.skyMaterial, RenderSettings.skybox);
@@ -63,6 +64,8 @@ public class GameFlightTests : LevelTest
 			if (skyGoneAt < 0 && RenderSettings.skybox == null) skyGoneAt = Runner.PositionInPath;
 			speeds[SetNow] = Runner.speed;
 			fogs[SetNow] = RenderSettings.fogEndDistance;
+			if (P.Fuel == fuel - 1) drops++;
+			fuel = P.Fuel;
 		});
 		// tunnels: built up to 300 m ahead, retired 300 m behind, pooled objects reused
 		Assert.InRange(Tunnels.Last().startPointCoordinate - Runner.PositionInPath, 295, 500);
@@ -79,7 +82,7 @@ public class GameFlightTests : LevelTest
 		Assert.InRange(fogs["Rockfall"], 209, 211);
 		var tunnel = Tunnels[Runner.currentTunelId];
 		var axis = Vector3.ProjectOnPlane(G.drill.transform.position - tunnel.transform.position, tunnel.transform.forward);
-		Assert.True(axis.magnitude < tunnel.DrillAreaRadius, "the craft stays in the tunnel");
+		Assert.True(axis.magnitude < tunnel.TunnelR, "the craft stays in the tunnel");
 		// notices, shake, projection, fake fog, skybox
 		Assert.Superset(new HashSet<string> { "Level 1: Stone Caves", "Upper Caves", "Fork", "small tunnel ahead", "Narrow Pass", "Danger Ahead!!!" }, notes);
 		Assert.True(shook);
@@ -94,6 +97,7 @@ public class GameFlightTests : LevelTest
 		Assert.Equal(Path.AllTunnelSets[5].pathStart / Path.AllPathDistance * 200 - 100, bar.important.transform.GetChild(0).localPosition.x, 2);
 		Assert.Equal(Path.AllTunnelSets[3].pathStart / Path.AllPathDistance * 200 - 100, bar.lessImportant.transform.GetChild(0).localPosition.x, 2);
 		Assert.Equal(P.Health / 100 * 180 - 90, Needle(ui.healthHud), 1);
+		Assert.InRange(drops, 20, 24);
 		Assert.Equal(P.Fuel / 50 * 180 - 90, Needle(ui.fuelHud), 1);
 		Assert.True(P.Nuts > 0);
 		Assert.Equal(P.Nuts.ToString(), ui.nutText.text);
@@ -112,43 +116,49 @@ public class GameFlightTests : LevelTest
 	}
 
 	[Fact]
-	public void Obstacles_ThrownStones_Hits_Bombs_AndLowHealth()
+	public void Obstacles_ThrownStones_HitsByAngle_Bombs_Water_AndLowHealth()
 	{
-		Launch(2);
-		crash = true;
-		var hits = new List<float>();
-		var fly = new List<string>();
-		Flow.getHit += d => hits.Add(d);
-		Flow.flyNotification += (p, t) => fly.Add(t.ToString());
-		Rigidbody stone = null;
-		Vector3 way = Vector3.zero;
-		bool lowSeen = false;
-		Fly(20, () =>
+		var hits = new List<(float t, float damage, float health)>();
+		var fly = new List<NotificationController.flyNotificationTypes>();
+		System.Action fly3 = () =>
 		{
-			if (stone == null && (stone = Object.FindObjectsOfType<Rigidbody>().FirstOrDefault(r => r.name.StartsWith("Stone_Lava1Dynamic") && r.velocity != Vector3.zero)))
-				way = stone.transform.parent.forward;
-			lowSeen |= Flow.NoteController.TextCenter.text == "Low Health" && Flow.NoteController.CriticalDamage.image.gameObject.activeSelf;
-		});
-		// stones are thrown back along the tunnel toward the craft
-		Assert.NotNull(stone);
-		Assert.True(Vector3.Angle(stone.velocity, -way) < 1);
-		// every hit: damage by the impact's angle (at most 30), a Damage notice, the hit sound
-		Assert.All(hits.Where(d => d != 20), d => Assert.InRange(d, 0.01f, 30));
-		Assert.Equal(hits.Count, fly.Count(f => f == "Damage"));
-		Assert.Equal(hits.Count(d => d != 20), Played("drill hit [Drill]").Count);
-		// bombs burst by the craft and hit for their damage
-		var bombs = Object.FindObjectsOfType<SimpleBomb>().Where(b => b.name == "Bomb").ToList();
-		Assert.NotEmpty(bombs);
-		Assert.All(bombs, b => Assert.False(b.visual.gameObject.activeSelf));
-		Assert.Equal(bombs.Count, hits.Count(d => d == 20));
-		Assert.Equal(bombs.Count, Played("bomb burst [Bomb]").Count);
-		// low health: warning, black smoke, bad engine
-		Assert.InRange(P.Health, 0.1f, 29.9f);
-		Assert.True(lowSeen);
-		Assert.True(P.particlesBlack.gameObject.activeSelf);
-		Assert.False(P.particlesWhite.gameObject.activeSelf);
-		Assert.Same(G.drill.engineBad, G.drill.engine.clip);
-		Assert.Single(Played("engine damaged [Drill]"));
+			crash = true;
+			Flow.getHit += d => hits.Add((Time.time, d, P.Health));
+			Flow.flyNotification += (p, t) => fly.Add(t);
+		};
+		// the lava depths: stones thrown back at the craft, bombs, rocks
+		Launch(2);
+		fly3();
+		float thrown = -1;
+		Until(() =>
+		{
+			var stone = Object.FindObjectsOfType<Rigidbody>().FirstOrDefault(r => r.name.StartsWith("Stone_Lava1Dynamic") && r.velocity != Vector3.zero);
+			if (thrown < 0 && stone) thrown = Vector3.Angle(stone.velocity, -stone.transform.parent.forward);
+			return thrown >= 0 && hits.Any(h => h.damage == 20);
+		}, 25);
+		Assert.InRange(thrown, 0, 1);
+		Assert.All(hits.Where(h => h.damage != 20), h => Assert.InRange(h.damage, 0, 30));
+		Assert.All(hits.Where(h => h.damage != 20), h => Assert.Contains(h.t, Played("drill hit [Drill]")));
+		Assert.NotEmpty(Played("bomb burst [Bomb]"));
+		Assert.Equal(Played("bomb burst [Bomb]"), hits.Where(h => h.damage == 20).Select(h => h.t));
+		Assert.Equal(hits.Count, fly.Count(f => f == NotificationController.flyNotificationTypes.Damage));
+		// the old pipes: water, and low health until the end
+		hits.Clear();
+		fly.Clear();
+		Launch(1);
+		fly3();
+		bool warned = false, smoke = false;
+		Assert.True(Until(() =>
+		{
+			warned |= Flow.NoteController.TextCenter.text == "Low Health" && Flow.NoteController.CriticalDamage.image.gameObject.activeSelf;
+			smoke |= P.particlesBlack.gameObject.activeSelf && !P.particlesWhite.gameObject.activeSelf && G.drill.engine.clip == G.drill.engineBad;
+			return G.dead;
+		}, 40));
+		Assert.Contains(NotificationController.flyNotificationTypes.WaterDamage, fly);
+		Assert.Equal(hits.Count, fly.Count(f => f == NotificationController.flyNotificationTypes.Damage || f == NotificationController.flyNotificationTypes.WaterDamage));
+		Assert.Contains(hits.First(h => h.health < 30).t, Played("engine damaged [Drill]"));
+		Assert.True(warned);
+		Assert.True(smoke);
 		Assert.Empty(Host.Exceptions);
 	}
 

@@ -43,36 +43,46 @@ public class GameRulesTests : LevelTest
 	}
 
 	/// <summary>A tunnel just built: its obstacles by count, spacing, turn and placement.</summary>
-	static void CheckObstacles(Tunnel t, HashSet<string> kinds)
+	static void CheckObstacles(Tunnel t, HashSet<O.PositionalType> kinds)
 	{
 		var set = t.mySet;
-		var objs = t.transform.Cast<Transform>().Where(c => c.CompareTag("obstacle")).OrderBy(c => Along(c, t)).ToList();
+		var objs = t.transform.Cast<Transform>().Where(c => c.CompareTag("obstacle")).ToList();
 		var entries = objs.Select(o => set.obstacles.Single(e => e.obstacle.ToString() == o.name)).ToList();
 		foreach (var e in set.obstacles) Assert.InRange(entries.Count(x => x == e), e.minObjectsInTunnel, e.maxObjectsInTunnel);
-		int n = objs.Count;
-		for (int k = 0; k < n; k++) Assert.Equal((k + 0.5f) * 0.9f / n - 0.45f, Along(objs[k], t), 1e-4f);
-		// kinds take turns: each round places one of every kind that still has some
+		// kinds take turns, one of each kind a round, in even steps over 0.9 of the length around the middle
 		var turns = new List<O>();
-		for (int round = 0; turns.Count < n; round++) turns.AddRange(set.obstacles.Where(e => entries.Count(x => x == e) > round));
-		Assert.Equal(turns, entries);
-		for (int k = 0; k < n; k++)
+		for (int round = 0; turns.Count < objs.Count; round++) turns.AddRange(set.obstacles.Where(e => entries.Count(x => x == e) > round));
+		for (int i = 0; i < objs.Count; i++)
 		{
-			Transform o = objs[k];
-			switch (entries[k].positionType)
+			Transform o = objs[i];
+			var e = entries[i];
+			var slots = turns.Select((x, k) => (x, at: (k + 0.5f) * 0.9f / turns.Count - 0.45f)).Where(s => s.x == e).Select(s => s.at);
+			float along = Along(o, t), off = FromAxis(o, t);
+			switch (e.positionType)
+			{
+				case O.PositionalType.TubeRotationAtStart: Assert.Equal(-0.45f, along, 1e-4f); break;
+				case O.PositionalType.CenterEndObjectUpisForward: Assert.Equal(0.45f, along, 1e-4f); break;
+				default: Assert.Contains(slots, at => Mathf.Abs(at - along) < 1e-4f); break;
+			}
+			switch (e.positionType)
 			{
 				case O.PositionalType.Random:
-					Assert.True(FromAxis(o, t) <= t.DrillAreaRadius * (o.GetComponent<Bonus>() ? 0.67f : 1), o.name + " in the drill area");
+					Assert.True(off <= t.DrillAreaRadius * (o.GetComponent<Bonus>() ? 0.67f : 1), o.name + " in the drill area");
 					break;
 				case O.PositionalType.TubeRotation:
-					Assert.Equal(10, FromAxis(o, t), 3);
+				case O.PositionalType.TubeRotationAtStart:
+					Assert.Equal(10, off, 1e-3f);
+					break;
+				case O.PositionalType.CenterEndObjectUpisForward:
+					Assert.True(off < 0.01f && Vector3.Angle(o.up, -t.transform.forward) < 0.1f);
 					break;
 				default:
-					Assert.InRange(FromAxis(o, t), t.TunnelR * 0.95f, t.TunnelR + 0.01f);
-					if (entries[k].positionType == O.PositionalType.Wall_UpCenter)
+					Assert.InRange(off, t.TunnelR * 0.95f, t.TunnelR + 0.01f);
+					if (e.positionType == O.PositionalType.Wall_UpCenter)
 						Assert.True(Vector3.Angle(o.up, -Vector3.ProjectOnPlane(o.position - t.transform.position, t.transform.forward)) < 0.5f);
 					break;
 			}
-			kinds.Add(entries[k].positionType.ToString());
+			kinds.Add(e.positionType);
 		}
 	}
 
@@ -80,25 +90,191 @@ public class GameRulesTests : LevelTest
 	public void Obstacles_CountedPerSet_SpacedEvenlyAndInTurn_AndPlacedByTheirType()
 	{
 		Launch(0);
-		var kinds = new HashSet<string>();
+		var kinds = new HashSet<O.PositionalType>();
 		int done = 1;
 		Assert.True(Until(() =>
 		{
-			for (; done < Tunnels.Count && done < 6; done++) CheckObstacles(Tunnels[done], kinds);
-			return Tunnels.Count == 7;
-		}, 10));
-		Assert.Superset(new HashSet<string> { "Random", "Wall_Up", "Wall_UpCenter", "Sign", "TubeRotation" }, kinds);
-		// the rock fall: a pipe at the tunnel's start, a wheel at its end facing back, stones thrown back
-		var fall = Tunnels[6];
-		var kids = fall.transform.Cast<Transform>().Where(c => c.CompareTag("obstacle")).ToList();
-		Assert.Equal(-0.45f, Along(kids.Single(c => c.name == "StolbPipes"), fall), 1e-4f);
-		var wheel = kids.Single(c => c.name == "Wheel");
-		Assert.Equal(0.45f, Along(wheel, fall), 1e-4f);
-		Assert.True(FromAxis(wheel, fall) < 0.01f);
-		Assert.True(Vector3.Angle(wheel.up, -fall.transform.forward) < 0.1f);
-		Fly(0.1f);
-		var stone = kids.Single(c => c.name == "Stone_GrayDynamic_10m").GetComponent<Rigidbody>();
-		Assert.True(Vector3.Angle(stone.velocity, -fall.transform.forward) < 0.5f);
+			for (; done < Tunnels.Count; done++) CheckObstacles(Tunnels[done], kinds);
+			return Tunnels.Count == 8;
+		}, 15));
+		Assert.Superset(new HashSet<O.PositionalType> { O.PositionalType.Random, O.PositionalType.Wall_Up, O.PositionalType.Wall_UpCenter }, kinds);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void Upgrades_BoughtBeforeTheLevel_RaiseTheCraft_AndItsRepairAndFuelPickups()
+	{
+		DataSave.LoadData();
+		DataSave.AddMoney(100);
+		foreach (var u in new[] { DataSave.upgradeType.fuel, DataSave.upgradeType.speed, DataSave.upgradeType.health, DataSave.upgradeType.weapon })
+			DataSave.BuyUpgrade(DataSave.getNextUpgrade(u));
+		Launch(0);
+		Assert.Equal(150, P.Health);
+		Assert.Equal(70, P.Fuel, 0);
+		Assert.Equal(45000, P.thrust);
+		Assert.Equal(15, P.Rocket);
+		Assert.Equal("15", Flow.uiController.rocketText.text);
+		Assert.Equal(1.5f, P.ShotAim.localScale.x);
+		Flow.getHit(60);
+		Assert.Equal(0.6f, Flow.uiController.healthHud.newValue, 1e-4f);
+		Bonus[] bonuses = null;
+		Assert.True(Until(() => (bonuses = Object.FindObjectsOfType<Bonus>()).Any(b => b.BonusType == Bonus.bonusType.health), 15));
+		var got = new List<float>();
+		Flow.getHealth += a => got.Add(a);
+		Flow.getFuel += a => got.Add(a);
+		bonuses.First(b => b.BonusType == Bonus.bonusType.health).BonusTypeCheck();
+		bonuses.First(b => b.BonusType == Bonus.bonusType.fuel).BonusTypeCheck();
+		Assert.Equal(new float[] { 150, 70 }, got);
+		Assert.Equal(150, P.Health);
+		Assert.Equal(70, P.Fuel, 0);
+	}
+
+	/// <summary>A rock (its own rigidbody, so the physics sees the pair) put against the drill from a direction.</summary>
+	static void Knock(float angle, int layer = 0)
+	{
+		var d = G.drill.transform;
+		var rock = new GameObject("Rock") { tag = "obstacle", layer = layer };
+		rock.AddComponent<SphereCollider>().radius = 1;
+		rock.AddComponent<Rigidbody>().useGravity = false;
+		rock.transform.position = d.position + Quaternion.AngleAxis(angle, d.up) * d.forward * 2.3f;
+		Host.Frame();
+		Object.Destroy(rock);
+		Host.Frame();
+	}
+
+	[Fact]
+	public void Hits_DamageByImpactAngle_WaterNotice_AndBombsHurtOnlyWithinTheirRadius()
+	{
+		G.Start(5);
+		Host.Run(1);
+		var hits = new List<float>();
+		var fly = new List<NotificationController.flyNotificationTypes>();
+		Flow.getHit += d => hits.Add(d);
+		Flow.flyNotification += (p, t) => fly.Add(t);
+		Knock(0);
+		Knock(60, 4);
+		Knock(150);
+		Knock(0);
+		Assert.Equal(new[] { 0, 30, 0, 22.5f }, hits.Select(h => Mathf.Round(h * 100) / 100));
+		Assert.Equal(new[] { 0, 5, 0, 0 }, fly.Select(f => (int)f));
+		Assert.Equal(4, Played("drill hit [Drill]").Count);
+		Assert.Equal(100 - 52.5f, P.Health, 1e-3f);
+		// below 30% the craft smokes black with a bad engine, from 30% on it is well again
+		Flow.getHit(18);
+		Assert.True(P.particlesBlack.gameObject.activeSelf);
+		Assert.Same(G.drill.engineBad, G.drill.engine.clip);
+		Flow.getHealth(1);
+		Assert.False(P.particlesBlack.gameObject.activeSelf);
+		Assert.True(P.particlesWhite.gameObject.activeSelf);
+		Assert.Same(G.drill.engineNormal, G.drill.engine.clip);
+		hits.Clear();
+		var bomb = Object.FindObjectsOfType<SimpleBomb>().First(b => b.name == "BombStatic");
+		bomb.BurstAftersomeTime(1);
+		Host.Run(1.1f);
+		Assert.False(bomb.visual.gameObject.activeSelf);
+		Assert.Single(Played("bomb burst [BombStatic]"));
+		Assert.Empty(hits);
+		bomb.Init(Flow);
+		Assert.True(bomb.visual.gameObject.activeSelf);
+		bomb.transform.position = G.drill.transform.position + Vector3.up * (bomb.bombDetectRadius - 0.5f);
+		Host.Frame();
+		Assert.Equal(new[] { bomb.damage }, hits);
+		Assert.Equal(NotificationController.flyNotificationTypes.Damage, fly.Last());
+		bomb.visibleFalse = true;
+		Host.Run(1.9f);
+		Assert.True(bomb.gameObject.activeSelf);
+		Host.Run(0.2f);
+		Assert.False(bomb.gameObject.activeSelf);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void LockOn_OnlyUnderTheReticle_Within150m_WithARocket_AndATargetFallsWhenItsLivesAreGone()
+	{
+		Launch(0);
+		Fly(3);
+		var aim = Object.FindObjectsOfType<AimObject>().First(a => a.name == "StoneAimObject");
+		Assert.Equal(2, aim.Lives);
+		// holds the target at a distance and an angle off the reticle, as seen from the camera
+		System.Action<float, float, float> hold = (dist, off, seconds) =>
+		{
+			for (float end = Time.time + seconds; Time.time < end && aim.myState == AimObject.aimStates.notActive;)
+			{
+				Vector3 cam = P.CameraParent.position, r = (P.ShotAim.position - cam).normalized;
+				aim.transform.position = cam + Quaternion.AngleAxis(off, P.CameraParent.up) * r * dist;
+				Host.Frame();
+			}
+		};
+		float cone = P.maxAngleForShotAim + Mathf.Atan(aim.AimActiveObject.localScale.x * 0.4f / 60) * Mathf.Rad2Deg;
+		hold(60, cone + 0.3f, 0.5f);
+		hold(155, 0, 0.5f);
+		P.Rocket = 0;
+		hold(60, 0, 0.5f);
+		Assert.Equal(AimObject.aimStates.notActive, aim.myState);
+		P.Rocket = 5;
+		hold(60, cone - 0.3f, 0.1f);
+		Assert.Equal(AimObject.aimStates.active, aim.myState);
+		Assert.Equal(4, P.Rocket);
+		Assert.True(Until(() => aim.Lives == 1, 1.2f));
+		Assert.True(Until(() => aim.myState == AimObject.aimStates.notActive, 5.1f));
+		hold(60, 0, 0.1f);
+		Assert.Equal(3, P.Rocket);
+		Assert.True(Until(() => aim.Lives == 0, 1.2f));
+		float fell = Time.time;
+		Assert.Equal(AimObject.aimStates.destroy, aim.myState);
+		Assert.True(Until(() => aim.transform.localScale == Vector3.zero, 0.6f));
+		Assert.True(Until(() => !aim.gameObject.activeSelf, 0.6f));
+		Assert.Equal(fell + 1, Time.time, 1);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void FreeMode_FillsEachNewTunnelToItsDifficulty_WithPickupsByChance()
+	{
+		G.Start(8);
+		FreeMode free = null;
+		Assert.True(Until(() => (free = Object.FindObjectOfType<FreeMode>()) != null, 1));
+		Host.Frame();
+		var set = Path.AllTunnelSets[2];
+		var cost = free.allSetups.SelectMany(t => t.obstacleDifficults).ToDictionary(d => d.obstacle, d => d.difficult);
+		var pickups = new[] { free.fuel, free.health, free.note, free.rocket };
+		var seen = new List<O>();
+		for (int i = 0; i < 30; i++)
+		{
+			free.makeTunnel();
+			var setup = free.allSetups.Single(t => t.tunnel == set.type);
+			Assert.StartsWith(set.type.ToString(), set.name);
+			Assert.All(set.obstacles.Except(pickups), o => Assert.Contains(setup.obstacleDifficults, d => d.obstacle == o));
+			Assert.Equal(3, set.obstacles.Sum(o => cost.TryGetValue(o, out int c) ? c : 0));
+			Assert.All(pickups, p => Assert.True(set.obstacles.Count(o => o == p) <= 1));
+			seen.AddRange(set.obstacles.Intersect(pickups));
+		}
+		Assert.All(pickups, p => Assert.InRange(seen.Count(o => o == p), 1, 29));
+		Assert.True(seen.Count(o => o == free.note) > seen.Count(o => o == free.rocket));
+		// a remainder no obstacle costs is left empty
+		foreach (var t in free.allSetups) t.obstacleDifficults = t.obstacleDifficults.Where(d => d.difficult == 2).ToList();
+		free.makeTunnel();
+		Assert.Equal(2, set.obstacles.Sum(o => cost.TryGetValue(o, out int c) ? c : 0));
+	}
+
+	[Fact]
+	public void TrialCheck_ClosesAWindowOpenedAfter20s_AndAnEmptyTankEndsTheFlight()
+	{
+		Launch(0);
+		P.Fuel = 1;
+		Assert.True(Until(() => G.dead, 2.1f));
+		Assert.True(Time.time < 20);
+		var w = G.deathWindow;
+		Assert.True(w.gameObject.activeSelf);
+		Assert.Same(P.endWindowIfFuelOver, P.imageWindowDeath.sprite);
+		Fly(Field<float>(w, "startTime") + 19.9f - Time.time);
+		w.gameObject.SetActive(false);
+		w.gameObject.SetActive(true);
+		Assert.True(w.gameObject.activeSelf);
+		Fly(0.2f);
+		w.gameObject.SetActive(false);
+		w.gameObject.SetActive(true);
+		Assert.False(w.gameObject.activeSelf);
 		Assert.Empty(Host.Exceptions);
 	}
 }

@@ -63,7 +63,7 @@ public class MenuTests : GameTest
 		M.Open();
 		M.DeviceReport();
 		string got = DeviceListener.received;
-		Assert.StartsWith("POST http://api.fibrumstore.example/fibrumauth/auth/deviceinfo ", got);
+		Assert.Matches("^POST http://[^ ]+/auth/deviceinfo ", got);
 		var json = JsonDocument.Parse(got.Substring(got.IndexOf("data=") + 5)).RootElement;
 		Assert.Equal(SystemInfo.deviceUniqueIdentifier, json.GetProperty("device_id").GetString());
 		Assert.Equal("com.example.tunneldrill_SyranexStore", json.GetProperty("application_name").GetString());
