@@ -79,12 +79,12 @@ public class Bonus: MonoBehaviour {
 		case bonusType.health:
 			// Health and fuel amounts are scaled by the saved upgrade level. Count is overwritten,
 			// so collecting the same instance again would apply the upgrade twice.
-			Count = DataSave.getCurrentUpgrade(Count, DataSave.upgradeType.health);
+			Count = DataSave.getCurrentUpgrade(Count, DataSave.upgradeType.health, 1);
 			mFlowController.getHealth(Count);
 			mFlowController.flyNotification(this.transform.position, NotificationController.flyNotificationTypes.AddHealth);
 			break;
 		case bonusType.fuel:
-			Count = DataSave.getCurrentUpgrade(Count, DataSave.upgradeType.fuel);
+			Count = DataSave.getCurrentUpgrade(Count, DataSave.upgradeType.fuel, 1);
 			mFlowController.getFuel(Count);
 			mFlowController.flyNotification(this.transform.position, NotificationController.flyNotificationTypes.AddFuel);
 			break;

@@ -102,7 +102,7 @@ public class GameRulesTests : LevelTest
 	}
 
 	[Fact]
-	public void Upgrades_BoughtBeforeTheLevel_RaiseTheCraft_AndItsRepairAndFuelPickups()
+	public void Upgrades_BoughtBeforeTheLevel_RaiseTheCraft_AndItsRepairAndFuelPickupsGiveTheLevelsBonus()
 	{
 		DataSave.LoadData();
 		DataSave.AddMoney(100);
@@ -122,11 +122,12 @@ public class GameRulesTests : LevelTest
 		var got = new List<float>();
 		Flow.getHealth += a => got.Add(a);
 		Flow.getFuel += a => got.Add(a);
+		float fuel = P.Fuel;
 		bonuses.First(b => b.BonusType == Bonus.bonusType.health).BonusTypeCheck();
 		bonuses.First(b => b.BonusType == Bonus.bonusType.fuel).BonusTypeCheck();
-		Assert.Equal(new float[] { 150, 70 }, got);
-		Assert.Equal(150, P.Health);
-		Assert.Equal(70, P.Fuel, 0);
+		Assert.Equal(new float[] { 20, 15 }, got);
+		Assert.Equal(110, P.Health);
+		Assert.Equal(Mathf.Min(70, fuel + 15), P.Fuel, 0);
 	}
 
 	/// <summary>A rock (its own rigidbody, so the physics sees the pair) put against the drill from a direction.</summary>
