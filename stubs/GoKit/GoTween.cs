@@ -148,7 +148,6 @@ public class GoTweenConfig
 	public GoTweenConfig scale(float endValue, bool isRelative = false) => scale(new Vector3(endValue, endValue, endValue), isRelative);
 	public GoTweenConfig floatProp(string propertyName, float endValue, bool isRelative = false) => add(propertyName, GoTweenProperty.Kind.Float, endValue, isRelative);
 	public GoTweenConfig colorProp(string propertyName, Color endValue, bool isRelative = false) => add(propertyName, GoTweenProperty.Kind.Color, endValue, isRelative);
-	public GoTweenConfig vector3Prop(string propertyName, Vector3 endValue, bool isRelative = false) => add(propertyName, GoTweenProperty.Kind.Vector3, endValue, isRelative);
 	/// <summary>Tweens only the y of a Vector3 member.</summary>
 	public GoTweenConfig vector3YProp(string propertyName, float endValue, bool isRelative = false) => add(propertyName, GoTweenProperty.Kind.Vector3Y, endValue, isRelative);
 

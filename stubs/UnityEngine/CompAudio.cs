@@ -47,7 +47,6 @@ namespace UnityEngine
 
 		public void Stop() { playing = paused = false; offset = 0; }
 		public void Pause() { if (isPlaying) { offset = Elapsed; paused = true; } }
-		public void UnPause() { if (paused) { paused = false; startT = Time.time; } }
 		public void PlayOneShot(AudioClip clip, float volumeScale = 1) { Started?.Invoke(this, clip); }
 	}
 
@@ -59,11 +58,9 @@ namespace UnityEngine
 		public Dictionary<string, object> parameters = new Dictionary<string, object>();
 
 		public void SetTrigger(string name) { lastTrigger = name; parameters[name] = true; }
-		public void ResetTrigger(string name) { parameters[name] = false; }
 		public void SetBool(string name, bool value) { parameters[name] = value; }
 		public void SetInteger(string name, int value) { parameters[name] = value; }
 		public void SetFloat(string name, float value) { parameters[name] = value; }
-		public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
 		public int GetInteger(string name) => parameters.TryGetValue(name, out var v) && v is int i ? i : 0;
 		public float GetFloat(string name) => parameters.TryGetValue(name, out var v) && v is float f ? f : 0;
 		internal override void OnCloned() { parameters = new Dictionary<string, object>(parameters); }

@@ -1,16 +1,12 @@
 // Stand-in for the Unity engine: Camera, RenderSettings, Screen, RectTransform, written from the game's callers; no renderer.
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-	public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
 
 	public class Camera : Behaviour
 	{
 		public float fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000, depth, orthographicSize = 5;
 		public bool orthographic;
 		public Color backgroundColor = new Color(0.192f, 0.302f, 0.475f, 0.02f);
-		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-		public int cullingMask = -1;
 		float? customAspect;
 		Matrix4x4? customProjection;
 
@@ -26,7 +22,6 @@ namespace UnityEngine
 		}
 
 		public float aspect { get => customAspect ?? (float)Screen.width / Screen.height; set => customAspect = value; }
-		public void ResetAspect() { customAspect = null; }
 		public int pixelWidth => Screen.width;
 		public int pixelHeight => Screen.height;
 
@@ -53,7 +48,6 @@ namespace UnityEngine
 			}
 			set => customProjection = value;
 		}
-		public void ResetProjectionMatrix() { customProjection = null; }
 
 		// x, y in 0..1 across the view; z is the distance along the camera's forward.
 		public Vector3 WorldToViewportPoint(Vector3 position)
@@ -87,21 +81,15 @@ namespace UnityEngine
 		public static bool fog;
 		public static Color fogColor = new Color(0.5f, 0.5f, 0.5f, 1);
 		public static float fogStartDistance, fogEndDistance = 300, fogDensity = 0.01f;
-		public static FogMode fogMode = FogMode.ExponentialSquared;
 		public static Material skybox;
-		public static Color ambientLight = new Color(0.2f, 0.2f, 0.2f, 1);
 	}
 
-	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
-	public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
 
 	// A landscape phone screen; the host may change the size.
 	public static class Screen
 	{
 		public static int width { get; set; } = 1920;
 		public static int height { get; set; } = 1080;
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 	}
 
 	// A UI transform; anchors are taken as the parent's pivot, so anchoredPosition is the local x, y.

@@ -51,14 +51,12 @@ namespace UnityEngine
 		}
 
 		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-		public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
 		public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : default;
 		public void SetColor(string name, Color value) { colors[name] = value; }
 		public float GetFloat(string name) => floats.TryGetValue(name, out var f) ? f : 0;
 		public void SetFloat(string name, float value) { floats[name] = value; }
 		public Texture GetTexture(string name) => textures.TryGetValue(name, out var t) ? t : null;
 		public void SetTexture(string name, Texture value) { textures[name] = value; }
-		public bool HasProperty(string name) => colors.ContainsKey(name) || floats.ContainsKey(name) || textures.ContainsKey(name);
 	}
 
 	public class Mesh : Object
@@ -68,21 +66,6 @@ namespace UnityEngine
 		public int[] triangles = new int[0];
 
 		internal Mesh Copy() => new Mesh { name = name, vertices = (Vector3[])vertices.Clone(), normals = (Vector3[])normals.Clone(), uv = (Vector2[])uv.Clone(), triangles = (int[])triangles.Clone() };
-
-		// Each vertex normal is the normalized sum of the normals of the triangles that share it.
-		public void RecalculateNormals()
-		{
-			var n = new Vector3[vertices.Length];
-			for (int i = 0; i + 2 < triangles.Length; i += 3)
-			{
-				int a = triangles[i], b = triangles[i + 1], c = triangles[i + 2];
-				Vector3 f = Vector3.Cross(vertices[b] - vertices[a], vertices[c] - vertices[a]);
-				n[a] += f; n[b] += f; n[c] += f;
-			}
-			for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-			normals = n;
-		}
-		public void RecalculateBounds() { }
 	}
 
 	public class MeshFilter : Component
@@ -118,7 +101,6 @@ namespace UnityEngine
 		Color[] pixels;
 		public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new Color[width * height]; }
 		public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color; }
-		public Color GetPixel(int x, int y) => pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
 		public void Apply() { }
 	}
 

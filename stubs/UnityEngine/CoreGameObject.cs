@@ -113,7 +113,6 @@ namespace UnityEngine
 			return Host.LiveObjects().FirstOrDefault(g => g.activeInHierarchy && (g.name == name || name.Contains("/") && PathOf(g).EndsWith(name)));
 		}
 		static string PathOf(GameObject g) { return g.tr.parentRaw == null ? "/" + g.name : PathOf(g.tr.parentRaw.gameObject) + "/" + g.name; }
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 		public static GameObject FindGameObjectWithTag(string tag) { return Host.LiveObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag); }
 		public static GameObject[] FindGameObjectsWithTag(string tag) { return Host.LiveObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
 	}

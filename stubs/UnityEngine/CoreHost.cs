@@ -337,7 +337,6 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get; private set; }
 		public static float time { get { return (float)timeExact; } }
 		public static float unscaledTime { get; private set; }
-		public static float realtimeSinceStartup { get { return unscaledTime; } }
 		public static float timeSinceLevelLoad { get; internal set; }
 		public static float fixedDeltaTime = 0.02f;
 		public static float timeScale = 1f;
@@ -360,8 +359,6 @@ namespace UnityEngine
 		public static float Range(float min, float max) { return min + (max - min) * value; }
 		public static int Range(int min, int max) { return max > min ? rng.Next(min, max) : max == min ? min : rng.Next(max + 1, min + 1); }
 		public static Vector3 insideUnitSphere { get { Vector3 v; do v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1f); return v; } }
-		public static Vector2 insideUnitCircle { get { Vector2 v; do v = new Vector2(Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1f); return v; } }
-		public static Vector3 onUnitSphere { get { Vector3 v; do v = insideUnitSphere; while (v.sqrMagnitude < 1e-6f); return v.normalized; } }
 	}
 
 	public static class Resources
@@ -375,7 +372,6 @@ namespace UnityEngine
 	{
 		public static int targetFrameRate = -1;
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
 		public static string loadedLevelName { get { return Host.CurrentScene; } }
 		public static int loadedLevel { get { return Host.SceneIndex(Host.CurrentScene); } }
 		public static void LoadLevel(string name) { Host.LoadScene(name); }

@@ -44,13 +44,8 @@ namespace UnityEngine
 
 		public Transform parent { get { return parentRaw; } set { SetParent(value, true); } }
 		public Transform root { get { return parentRaw == null ? this : parentRaw.root; } }
-		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int i) { return children[i]; }
 		public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
-		public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentRaw) if (t == p) return true; return false; }
-		public int GetSiblingIndex() { return parentRaw == null ? 0 : parentRaw.children.IndexOf(this); }
-		public void SetAsLastSibling() { if (parentRaw != null) { parentRaw.children.Remove(this); parentRaw.children.Add(this); } }
-		public void SetAsFirstSibling() { if (parentRaw != null) { parentRaw.children.Remove(this); parentRaw.children.Insert(0, this); } }
 
 		public Transform Find(string path)
 		{
@@ -80,7 +75,6 @@ namespace UnityEngine
 			}
 			Host.ActivationChanged(gameObject, was);
 		}
-		public void DetachChildren() { foreach (var c in new List<Transform>(children)) c.SetParent(null); }
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
@@ -95,7 +89,6 @@ namespace UnityEngine
 		}
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-		public Vector3 TransformVector(Vector3 v) { return TransformPoint(v) - TransformPoint(Vector3.zero); }
 
 		public void Translate(Vector3 v) { Translate(v, Space.Self); }
 		public void Translate(Vector3 v, Space relativeTo) { position += relativeTo == Space.Self ? TransformDirection(v) : v; }

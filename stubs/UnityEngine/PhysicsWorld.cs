@@ -34,7 +34,6 @@ namespace UnityEngine
             else v += f;
         }
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) => Add(force, mode, mass, ref acc, ref dv);
-        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) => AddForce(transform.TransformDirection(force), mode);
         // Torque over mass stands in for the inertia tensor.
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) => Add(torque, mode, mass, ref accA, ref dw);
 

@@ -56,7 +56,6 @@ namespace UnityEngine
 		public static void SetString(string key, string value) { Prefs[key] = value ?? ""; Save(); }
 		public static bool HasKey(string key) => Prefs.ContainsKey(key);
 		public static void DeleteKey(string key) { if (Prefs.Remove(key)) Save(); }
-		public static void DeleteAll() { Prefs.Clear(); Save(); }
 		public static void Save()
 		{
 			var dir = Path.GetDirectoryName(Path.GetFullPath(FilePath));
@@ -68,14 +67,9 @@ namespace UnityEngine
 	// Lines go to Host.Log.
 	public static class Debug
 	{
-		public static bool isDebugBuild => true;
 		static void Out(string s) => Host.Log?.Invoke(s);
 		public static void Log(object message) => Out(message?.ToString() ?? "Null");
-		public static void LogWarning(object message) => Out("Warning: " + (message?.ToString() ?? "Null"));
 		public static void LogError(object message) => Out("Error: " + (message?.ToString() ?? "Null"));
-		public static void LogException(Exception exception) => Out("Error: " + exception);
-		public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0) { }
 	}
 
 	// Answers from this machine; there is no graphics device, sensor or phone.

@@ -21,7 +21,6 @@ namespace UnityEngine.UI
 	public class Text : MaskableGraphic
 	{
 		public string text { get; set; } = "";
-		public int fontSize = 14;
 	}
 
 	public class InputField : Behaviour
