@@ -97,6 +97,7 @@ public static class GameScene
 		var shake = Kit.Obj("Shake", camParent.transform);
 		gaze = new Gaze(shake.transform, Vector3.zero);
 		Kit.Obj("Up", gaze.head.transform).tag = "myUp";
+		hud.Add<MoveAngleDown>(m => { m.rightTransform = gaze.head.transform; m.angle = 20; });
 		gaze.head.Add<CameraMove>(m => { m.left = -0.25f; m.right = 0.15f; });
 		Kit.Child<FakeFog>(camParent.transform, "FakeFog", f => f.camObject = gaze.head.transform);
 		var shot = Kit.Visual("ShotAim", camParent.transform, new Vector3(0, 0, 8));
@@ -128,11 +129,14 @@ public static class GameScene
 			d.enginePitchByVelocity = new AnimationCurve(new Keyframe(0, 0.8f), new Keyframe(1, 1.5f));
 			d.engineNormal = d.engine.clip; d.engineBad = Kit.Clip("engine damaged", 4);
 		});
+		// The drill's "Landing" animation: its events sound the touchdown and start the repeating beacon.
+		dGo.Add<PlaySoundSimple>(p => p.audio = Kit.Audio(dGo, "touchdown", 1));
+		dGo.Add<PlaySoundsLoop>(p => { p.audio = Kit.Audio(dGo, "beacon", 0.3f); p.timeLoop = 1.5f; });
 		var landing = dGo.Add<Landing>(l =>
 		{
 			l.drillSpeed = new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 0.3f));
 			l.EndWindow = endWindow.transform; l.lOpen = endOpen; l.downCamera = gaze.head.transform; l.tieldObject = tield.transform;
-			l.constantForce = force; l.constantForcePower = 2000; l.particlesLand = dust.transform; l.landAnimator = dGo.Add<Animator>();
+			l.constantForce = force; l.constantForcePower = 2000; l.particlesLand = dust.transform; l.landAnimator = dGo.Add<Animator>(a => a.events["Landing"] = new[] { "Play", "StartPlay" });
 		});
 		var sm = Kit.Obj("StartMarker", rig.transform, new Vector3(0, 2, 15));
 		var startText = Kit.Text(sm.transform, "StartText", "Look here to start the drill");
@@ -225,14 +229,17 @@ public static class GameScene
 	}
 
 	// ---------------- the run ----------------
-	public static void Play(string[] args)
+	public static bool Play(string[] args)
 	{
 		bool crashMode = args.Contains("crash");
 		string a = args.FirstOrDefault(x => x != "crash") ?? "1";
 		int n;
 		int index = a == "free" ? 8 : int.TryParse(a, out n) && n >= 1 && n <= 8 ? n - 1 : -1;
-		if (index < 0) { Kit.Say("game: give a level 1..8 or free, optionally crash"); return; }
+		if (index < 0) { Console.Error.WriteLine("game: give a level 1..8 or free, optionally crash"); return false; }
 		Start(index);
+		Step(0.4f, crashMode);
+		var hud = GameObject.Find("HUD").transform;
+		Kit.Say(string.Format("  HUD panel tilted {0:0}° below the head's view", Vector3.Angle(hud.forward, gaze.head.transform.forward)));
 		float end = Time.time + 240;
 		for (int i = 0; !dead && !won && Time.time < end; i++)
 		{
@@ -248,6 +255,7 @@ public static class GameScene
 		}
 		Step(3, crashMode);
 		Final();
+		return true;
 	}
 
 	/// <summary>Sets the level (0..7, 8 = free mode), loads "game" and hooks the printed events.</summary>

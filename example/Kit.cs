@@ -90,6 +90,17 @@ public static class Kit
 		return go;
 	}
 
+	/// <summary>
+	/// A level's intro cutscene whose timeline ends by opening the level: a LevelOpen (levelname "game") on
+	/// its own object, which holds no marker, so only the end event calls its OpenLevel.
+	/// </summary>
+	public static Cutscene Intro(string name, Transform parent, Vector3 at, float duration, int levelIndex)
+	{
+		var cut = Obj(name, parent, at).Add<Cutscene>(c => { c.duration = duration; c.endTarget = c.gameObject; c.endMethod = "OpenLevel"; });
+		cut.gameObject.Add<LevelOpen>(l => { l.levelname = "game"; l.LevelId = levelIndex; });
+		return cut;
+	}
+
 	public static string Active(GameObject go) { return go != null && go.activeInHierarchy ? "shown" : "hidden"; }
 }
 

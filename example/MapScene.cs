@@ -7,6 +7,7 @@ using UnityEngine.UI;
 /// The level map and upgrade shop ("map"): MapUI with Next/Previous (ChangeMapUIPosition), the Arrow,
 /// 8 level icons (MarkerForUIMap with StartCutSceneMarker), a free-mode LevelOpen, TestSkyBoxesMarker,
 /// ChangePositionInMap between the map and the shop, 4 UpgradeButtons, UpgradeVisual and ShowMoney.
+/// A level's cutscene ends by opening the level; `map reveal` shows the hidden map instead.
 /// </summary>
 public static class MapScene
 {
@@ -25,6 +26,8 @@ public static class MapScene
 	public static UpgradeVisual craft;
 	public static ShowMoney money;
 	public static readonly string[] kinds = { "Fuel", "Engine", "Armor", "Weapon" };
+	/// <summary>`map reveal`: the scene holds the hidden map (MapUI.notVisible) that a cutscene reveals.</summary>
+	public static bool reveal;
 
 	public static void Build()
 	{
@@ -44,7 +47,7 @@ public static class MapScene
 			var icon = levels[i] = View.Marker<MarkerForUIMap>(content, "Level " + (i + 1), new Vector3(4 * i, 0, 0), new Vector3(1.5f, 1.5f, 0.1f));
 			icon.gameObject.AddComponent<RectTransform>();
 			icon.panel = panel; icon.markerImage = (RectTransform)icon.transform; icon.justOneCanWork = true;
-			var cut = cutscenes[i] = Kit.Obj("Level" + (i + 1) + "Intro", cuts.transform, new Vector3(3 * i, 0, 0)).Add<Cutscene>(c => c.duration = 8);
+			var cut = cutscenes[i] = Kit.Intro("Level" + (i + 1) + "Intro", cuts.transform, new Vector3(3 * i, 0, 0), 8, i);
 			var cutCam = Kit.Obj("CutsceneCamera", cut.transform);
 			icon.gameObject.Add<StartCutSceneMarker>(s =>
 			{
@@ -57,7 +60,14 @@ public static class MapScene
 			m.positions = Enumerable.Range(0, 4).Select(k => new Vector2(-8 * k, 0)).ToList();
 			m.positionsForLevels = new List<int> { 0, 0, 1, 1, 2, 2, 3, 3, 3 };
 			m.mapTransform = content; m.UIPanel = scroll.transform; m.arrow = arrow;
+			if (reveal) { m.notVisible = true; m.imageToView = Kit.Image(scroll.transform, "NewLevel", "new level ahead"); }
 		});
+		if (reveal)
+		{
+			// The hidden map's scene: the arrow starts off, and a short cutscene's end event calls MakeVisible.
+			arrow.gameObject.SetActive(false);
+			Kit.Obj("MapRevealCutscene").Add<Cutscene>(c => { c.duration = 3; c.endTarget = scroll; c.endMethod = "MakeVisible"; }).Play();
+		}
 		var on = Kit.Sprite("scroll_on");
 		var off = Kit.Sprite("scroll_off");
 		next = map.Next = MapButton(scroll.transform, "Next", 4.5f, ChangeMapUIPosition.ButtonType.next, on, off);
@@ -135,14 +145,24 @@ public static class MapScene
 	}
 
 	/// <summary>
-	/// The map on the user's save (start position, scrolling, arrow, skybox, a level's cutscene), then the
-	/// shop on a scratch save stocked with 110 nuts through DataSave.AddMoney (the user's save is left as
-	/// it is), and last the free-mode marker's LevelOpen.
+	/// The map on the user's save (start position, scrolling, arrow, skybox, a level's cutscene into the
+	/// level), then the shop on a scratch save stocked with 110 nuts through DataSave.AddMoney (the user's
+	/// save is left as it is), and last the free-mode marker's LevelOpen. `reveal`: the hidden map, shown by MakeVisible.
 	/// </summary>
 	public static void Play(string[] args)
 	{
 		DataSave.loaded = false;
 		Kit.Say(View.Save());
+		reveal = args.Length > 0 && args[0] == "reveal";
+		if (reveal)
+		{
+			Open();
+			Run("cutscene over", 2.5f);
+			Run("6 s later", 6f);
+			Run("10 s after that", 10f);
+			reveal = false;
+			return;
+		}
 		Open();
 		for (int i = 0; i < 4 && !next.Hide; i++) Next();
 		for (int i = 0; i < 4 && !previous.Hide; i++) Previous();
@@ -153,6 +173,8 @@ public static class MapScene
 		LookAway();
 		LookAt(levels[1], "look at Level 2", 1.4f);
 		Run("cutscene", 2f);
+		Host.RunUntil(() => Host.CurrentScene == "game", 6f);
+		Run("cutscene over", 0.5f);
 
 		View.UseScratchSave();
 		DataSave.AddMoney(110);
@@ -227,7 +249,7 @@ public static class MapScene
 	/// <summary>The map while the camera is at the map, the shop while it is at the shop.</summary>
 	public static void Show(string step, UpgradeButton bought = null)
 	{
-		if (Host.CurrentScene != "map" || !map) { Kit.Say(step + ": scene " + Host.CurrentScene); return; }
+		if (Host.CurrentScene != "map" || !map) { View.Elsewhere(step); return; }
 		string line = step + ": nuts " + money.text.text;
 		if (Vector3.Distance(rig.transform.position, mover.PointIn.position) < 0.5f)
 		{
@@ -247,7 +269,7 @@ public static class MapScene
 			var shown = levels.Where(l => View.Seen(l) && InView(l.transform.position)).Select(l => l.name.Replace("Level ", "L"));
 			line += ", map " + map.currentIndex + " at x " + map.mapTransform.localPosition.x.ToString("0.0") + " showing " + string.Join(",", shown)
 				+ ", Previous " + Button(previous) + ", Next " + Button(next) + ", arrow " + (arrow.gameObject.activeSelf && arrow.GetComponent<Renderer>().enabled ? "shown" : "hidden")
-				+ ", sky " + (RenderSettings.skybox ? RenderSettings.skybox.name : "-") + " " + View.Fill(skyMarker) + ", Upgrades " + View.On(toUpgrades) + " " + View.Fill(toUpgrades);
+				+ ", sky " + (RenderSettings.skybox ? RenderSettings.skybox.name : "-") + " " + View.Fill(skyMarker) + ", Upgrades " + View.On(toUpgrades) + " " + View.Fill(toUpgrades) + (map.imageToView ? ", " + map.imageToView.name + " " + View.On(map.imageToView) : "");
 			var playing = cutscenes.FirstOrDefault(c => c.isPlaying);
 			if (playing) line += ", cutscene " + playing.name + " playing, camera under " + rig.transform.parent.name;
 		}

@@ -12,8 +12,9 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The main menu ("menu"): StartMenuUI with its gaze buttons, the intro Cutscene, Fade, MusicByType,
-/// EyeSizeController, LoakAtCamera and SendDeviceIDScript. `first` plays the intro, `progress` shows
-/// Confirm, hides it, resumes into "Cutscene_0N" and finally starts anew.
+/// EyeSizeController, LoakAtCamera and SendDeviceIDScript. `first` plays the intro, whose end opens level
+/// 1; `progress` shows Confirm, hides it, resumes into "Cutscene_0N", which opens level N, and finally
+/// starts anew.
 /// </summary>
 public static class MenuScene
 {
@@ -45,7 +46,7 @@ public static class MenuScene
 		logo = Kit.Text(ui.transform, "Logo", "TUNNEL DRILL").gameObject.Add<LoakAtCamera>();
 		logo.transform.localPosition = new Vector3(0, 1.1f, 0);
 		fade = Kit.Obj("Fade").Add<Fade>();
-		cutscene = Kit.Obj("IntroCutscene", null, new Vector3(0, 4, -8)).Add<Cutscene>(c => c.duration = 12);
+		cutscene = Kit.Intro("IntroCutscene", null, new Vector3(0, 4, -8), 12, 0);
 		var cutCam = Kit.Obj("CutsceneCamera", cutscene.transform);
 		View.Music(null);
 		menu = Kit.Obj("Menu").Add<StartMenuUI>(m =>
@@ -74,6 +75,7 @@ public static class MenuScene
 			LookAt("Start", 0.6f);
 			Run("still looking", 1f);
 			Run("intro", 3f);
+			IntoLevel("intro over", 10f);
 			View.UseRealSave();
 			return;
 		}
@@ -81,6 +83,7 @@ public static class MenuScene
 		LookAway();
 		LookAt("Resume", 1.2f);
 		Host.RunUntil(() => Host.CurrentScene != "menu", 2f);
+		IntoLevel("level intro over", 9f);
 		Open();
 		LookAt("Start", 1.6f);
 		LookAt("Confirm", 1.5f);
@@ -124,6 +127,13 @@ public static class MenuScene
 		Kit.Say("device report: " + (DeviceListener.received ?? "nothing arrived"));
 	}
 
+	/// <summary>Runs until a cutscene's end has opened a level, then shows the level's label.</summary>
+	public static void IntoLevel(string step, float maxSeconds)
+	{
+		Host.RunUntil(() => Host.CurrentScene == "game", maxSeconds);
+		Run(step, 0.5f);
+	}
+
 	public static void LookAt(string marker, float seconds)
 	{
 		gaze.Look(GameObject.Find(marker).transform);
@@ -144,7 +154,7 @@ public static class MenuScene
 
 	public static void Show(string step)
 	{
-		if (Host.CurrentScene != "menu" || !menu) { Kit.Say(step + ": scene " + Host.CurrentScene); return; }
+		if (Host.CurrentScene != "menu" || !menu) { View.Elsewhere(step); return; }
 		string resumeState = !View.Seen(resume) ? "hidden" : menu.ResumeOff.gameObject.activeSelf ? "greyed" : "shown";
 		Kit.Say(step + ": Start " + View.On(start) + " " + View.Fill(start) + ", Resume " + resumeState + " " + View.Fill(resume)
 			+ ", Confirm " + View.On(confirm) + " " + View.Fill(confirm) + "; logo " + View.On(logo) + " turned " + logo.transform.eulerAngles.x.ToString("0") + "°/" + logo.transform.eulerAngles.y.ToString("0") + "°"
@@ -165,6 +175,13 @@ public static class View
 		return g.Length == 0 || g.Any(x => x.color.a > 0.5f);
 	}
 	public static string On(Component c) { return Seen(c) ? "shown" : "hidden"; }
+
+	/// <summary>A step's line while another scene is loaded: its name and, in a level, the level's label.</summary>
+	public static void Elsewhere(string step)
+	{
+		var flow = MainFlowController.currentFlowController;
+		Kit.Say(step + ": scene " + Host.CurrentScene + (Host.CurrentScene == "game" && flow ? ", " + flow.testText.text : ""));
+	}
 
 	public static string Fill(Marker m)
 	{

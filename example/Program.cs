@@ -9,7 +9,7 @@ using UnityEngine;
 /// </summary>
 public static class Program
 {
-	public const string Usage = "scenes: menu [first|progress] | map | game 1..8 [crash] | game free [crash] | store | effects   (--seed N)";
+	public const string Usage = "scenes: menu [first|progress] | map [reveal] | game 1..8 [crash] | game free [crash] | store | effects   (--seed N)";
 
 	public static int Main(string[] args)
 	{
@@ -36,7 +36,7 @@ public static class Program
 		{
 			case "menu": MenuScene.Play(rest); return true;
 			case "map": MapScene.Play(rest); return true;
-			case "game": GameScene.Play(rest); return true;
+			case "game": return GameScene.Play(rest);
 			case "store": StoreScene.Play(rest); return true;
 			case "effects": EffectsScene.Play(rest); return true;
 		}
@@ -55,6 +55,12 @@ public static class Scenes
 		Host.AddScene("game", GameScene.Build);
 		Host.AddScene("store", StoreScene.Build);
 		Host.AddScene("effects", EffectsScene.Build);
-		for (int i = 1; i <= 9; i++) Host.AddScene("Cutscene_0" + i, () => { });
+		// "Cutscene_0N" plays level N's intro as it loads and opens level N at its end.
+		for (int i = 1; i <= 8; i++)
+		{
+			int level = i;
+			Host.AddScene("Cutscene_0" + i, () => Kit.Intro("Level" + level + "Intro", null, Vector3.zero, 8, level - 1).Play());
+		}
+		Host.AddScene("Cutscene_09", () => { });
 	}
 }

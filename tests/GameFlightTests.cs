@@ -45,6 +45,11 @@ public class GameFlightTests : LevelTest
 	public void Flight_BuildsAndRetiresTunnels_FollowsThePathAndTheGaze_AndKeepsTheHudUpToDate()
 	{
 		Launch(0);
+		// the HUD panel, turned at 0.3 s to the head's view (the start marker) and tilted 20° below it
+		var hud = GameObject.Find("HUD").transform;
+		var toMarker = (G.startMarker.transform.position - G.gaze.head.transform.position).normalized;
+		Assert.Equal(20, Vector3.Angle(hud.forward, toMarker), 0);
+		Assert.True(hud.forward.y < toMarker.y);
 		var ui = Flow.uiController;
 		var notes = new HashSet<string>();
 		var speeds = new Dictionary<string, float>();

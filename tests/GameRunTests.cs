@@ -71,6 +71,11 @@ public class GameRunTests : LevelTest
 		Assert.Equal(0.5f, Vector3.Dot(G.drill.transform.position - site.position, site.up), 1);
 		Assert.True(Vector3.Angle(G.drill.transform.forward, -site.up) < 1);
 		Assert.Equal("Landing", P.landing.landAnimator.lastTrigger);
+		// the landing animation's events: one touchdown, and the beacon from then on every 1.5 s
+		float touchdown = Played("touchdown [Drill]").Single();
+		var beacon = Played("beacon [Drill]");
+		Assert.Equal(touchdown, beacon[0], 2);
+		Assert.Equal(1.5f, beacon[1] - beacon[0], 2);
 		Assert.NotEmpty(Played("engine stop [Drill]"));
 		Assert.Equal(1, Flow.uiController.pathHud.newValue, 2);
 		// the end window: scored, then closed at once by the trial check (the licence is never paid)

@@ -55,9 +55,38 @@ public class MapTests : GameTest
 		Assert.False(M.cutscenes[0].isPlaying);
 		Assert.Same(M.cutscenes[1].transform, M.rig.transform.parent.parent);
 		Assert.False(M.arrow.gameObject.activeSelf);
+		Assert.True(Host.RunUntil(() => Host.CurrentScene == "game", 8f));
+		Host.Run(0.1f);
+		Assert.Equal("Level 2", MainFlowController.currentFlowController.testText.text);
+		M.Open();
 		M.LookAt(M.freeMode, "look at Free Mode", 1.3f);
 		Assert.Equal("game", Host.CurrentScene);
 		Assert.Equal(8, MainFlowController.LevelNumber);
+	}
+
+	[Fact]
+	public void HiddenMap_ClearedAtStart_ShowsItsPanel6sAfterTheCutscene_AndTheImageAndArrow10sLater()
+	{
+		M.reveal = true;
+		try { M.Open(); }
+		finally { M.reveal = false; }
+		var image = M.map.imageToView;
+		Assert.False(View.Seen(M.levels[0]));
+		Assert.False(View.Seen(image));
+		Assert.False(M.levels[0].GetComponent<Collider>().enabled);
+		Host.Run(7.9f);
+		Assert.False(View.Seen(M.levels[0]));
+		Host.Run(0.9f);
+		Assert.True(View.Seen(M.levels[0]));
+		Assert.True(M.levels[0].GetComponent<Collider>().enabled);
+		Assert.False(View.Seen(image));
+		Assert.False(M.arrow.gameObject.activeSelf);
+		Host.Run(9f);
+		Assert.False(M.arrow.gameObject.activeSelf);
+		Host.Run(1f);
+		Assert.True(View.Seen(image));
+		Assert.True(M.arrow.gameObject.activeSelf);
+		Assert.Equal("Untagged", image.tag);
 	}
 
 	[Fact]

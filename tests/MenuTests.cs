@@ -9,6 +9,14 @@ public class MenuTests : GameTest
 	static void Progress(int levels) { DataSave.LoadData(); DataSave.SetLevelFinished(levels); DataSave.SaveData(); }
 	static int SavedLevels() { DataSave.loaded = false; return DataSave.GetLevelFinished(); }
 
+	/// <summary>Runs until a cutscene's end has opened the level scene, and reads the level's label.</summary>
+	static string LevelOpened(float seconds)
+	{
+		Assert.True(Host.RunUntil(() => Host.CurrentScene == "game", seconds));
+		Host.Run(0.1f);
+		return MainFlowController.currentFlowController.testText.text;
+	}
+
 	[Fact]
 	public void FirstPlay_StartPlaysTheIntro_AndClearsTheSave()
 	{
@@ -31,6 +39,8 @@ public class MenuTests : GameTest
 		Assert.False(View.Seen(M.start));
 		DataSave.loaded = false;
 		Assert.Equal(0, DataSave.GetMoney());
+		Assert.False(Host.RunUntil(() => Host.CurrentScene != "menu", 10f));
+		Assert.Equal("Level 1", LevelOpened(1.5f));
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -49,6 +59,7 @@ public class MenuTests : GameTest
 		Assert.InRange(M.fade.fadeValue, 0.05f, 0.95f);
 		Assert.True(Host.RunUntil(() => Host.CurrentScene == "Cutscene_03", 1f));
 		Assert.Equal(2, SavedLevels());
+		Assert.Equal("Level 3", LevelOpened(8.1f));
 
 		M.Open();
 		M.LookAt("Start", 1.6f);

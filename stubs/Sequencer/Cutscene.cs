@@ -1,4 +1,5 @@
 // Stand-in for the sequencer's Cutscene: plays for its duration and tells the log; nothing is animated.
+// The timeline's end event (endMethod sent to endTarget) is the scene's to give.
 using System.Collections;
 using UnityEngine;
 
@@ -6,6 +7,8 @@ public class Cutscene : MonoBehaviour
 {
 	public float duration = 10f;
 	public bool isPlaying { get; private set; }
+	public GameObject endTarget;
+	public string endMethod;
 
 	public void Play()
 	{
@@ -19,5 +22,6 @@ public class Cutscene : MonoBehaviour
 	{
 		yield return new WaitForSeconds(duration);
 		isPlaying = false;
+		if (endTarget != null && !string.IsNullOrEmpty(endMethod)) endTarget.SendMessage(endMethod);
 	}
 }

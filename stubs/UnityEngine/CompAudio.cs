@@ -50,14 +50,21 @@ namespace UnityEngine
 		public void PlayOneShot(AudioClip clip, float volumeScale = 1) { Started?.Invoke(this, clip); }
 	}
 
-	// Keeps the parameters it is given; the host reads them.
+	// Keeps the parameters it is given; the host reads them. A trigger sends its animation events.
 	public class Animator : Behaviour
 	{
 		public float speed = 1;
 		public string lastTrigger;
 		public Dictionary<string, object> parameters = new Dictionary<string, object>();
 
-		public void SetTrigger(string name) { lastTrigger = name; parameters[name] = true; }
+		/// <summary>A trigger's animation events: the method names the scene gives, sent to this object when it is set.</summary>
+		public Dictionary<string, string[]> events = new Dictionary<string, string[]>();
+
+		public void SetTrigger(string name)
+		{
+			lastTrigger = name; parameters[name] = true;
+			if (events.TryGetValue(name, out var methods)) foreach (var m in methods) SendMessage(m);
+		}
 		public void SetBool(string name, bool value) { parameters[name] = value; }
 		public void SetInteger(string name, int value) { parameters[name] = value; }
 		public void SetFloat(string name, float value) { parameters[name] = value; }
