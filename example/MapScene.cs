@@ -154,16 +154,15 @@ public static class MapScene
 		DataSave.loaded = false;
 		Kit.Say(View.Save());
 		reveal = args.Length > 0 && args[0] == "reveal";
+		Open();
 		if (reveal)
 		{
-			Open();
 			Run("cutscene over", 2.5f);
 			Run("6 s later", 6f);
 			Run("10 s after that", 10f);
 			reveal = false;
 			return;
 		}
-		Open();
 		for (int i = 0; i < 4 && !next.Hide; i++) Next();
 		for (int i = 0; i < 4 && !previous.Hide; i++) Previous();
 		LookAt(skyMarker, "look at Skybox", 1.3f);
@@ -173,8 +172,7 @@ public static class MapScene
 		LookAway();
 		LookAt(levels[1], "look at Level 2", 1.4f);
 		Run("cutscene", 2f);
-		Host.RunUntil(() => Host.CurrentScene == "game", 6f);
-		Run("cutscene over", 0.5f);
+		View.IntoLevel("cutscene over", 6f);
 
 		View.UseScratchSave();
 		DataSave.AddMoney(110);

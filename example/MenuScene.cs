@@ -75,7 +75,7 @@ public static class MenuScene
 			LookAt("Start", 0.6f);
 			Run("still looking", 1f);
 			Run("intro", 3f);
-			IntoLevel("intro over", 10f);
+			View.IntoLevel("intro over", 10f);
 			View.UseRealSave();
 			return;
 		}
@@ -83,7 +83,7 @@ public static class MenuScene
 		LookAway();
 		LookAt("Resume", 1.2f);
 		Host.RunUntil(() => Host.CurrentScene != "menu", 2f);
-		IntoLevel("level intro over", 9f);
+		View.IntoLevel("level intro over", 9f);
 		Open();
 		LookAt("Start", 1.6f);
 		LookAt("Confirm", 1.5f);
@@ -127,13 +127,6 @@ public static class MenuScene
 		Kit.Say("device report: " + (DeviceListener.received ?? "nothing arrived"));
 	}
 
-	/// <summary>Runs until a cutscene's end has opened a level, then shows the level's label.</summary>
-	public static void IntoLevel(string step, float maxSeconds)
-	{
-		Host.RunUntil(() => Host.CurrentScene == "game", maxSeconds);
-		Run(step, 0.5f);
-	}
-
 	public static void LookAt(string marker, float seconds)
 	{
 		gaze.Look(GameObject.Find(marker).transform);
@@ -175,6 +168,14 @@ public static class View
 		return g.Length == 0 || g.Any(x => x.color.a > 0.5f);
 	}
 	public static string On(Component c) { return Seen(c) ? "shown" : "hidden"; }
+
+	/// <summary>Runs until a cutscene's end has opened a level, then shows the level's label.</summary>
+	public static void IntoLevel(string step, float maxSeconds)
+	{
+		Host.RunUntil(() => Host.CurrentScene == "game", maxSeconds);
+		Host.Run(0.5f);
+		Elsewhere(step);
+	}
 
 	/// <summary>A step's line while another scene is loaded: its name and, in a level, the level's label.</summary>
 	public static void Elsewhere(string step)

@@ -55,9 +55,7 @@ public class MapTests : GameTest
 		Assert.False(M.cutscenes[0].isPlaying);
 		Assert.Same(M.cutscenes[1].transform, M.rig.transform.parent.parent);
 		Assert.False(M.arrow.gameObject.activeSelf);
-		Assert.True(Host.RunUntil(() => Host.CurrentScene == "game", 8f));
-		Host.Run(0.1f);
-		Assert.Equal("Level 2", MainFlowController.currentFlowController.testText.text);
+		Assert.Equal("Level 2", LevelOpened(8f));
 		M.Open();
 		M.LookAt(M.freeMode, "look at Free Mode", 1.3f);
 		Assert.Equal("game", Host.CurrentScene);

@@ -9,14 +9,6 @@ public class MenuTests : GameTest
 	static void Progress(int levels) { DataSave.LoadData(); DataSave.SetLevelFinished(levels); DataSave.SaveData(); }
 	static int SavedLevels() { DataSave.loaded = false; return DataSave.GetLevelFinished(); }
 
-	/// <summary>Runs until a cutscene's end has opened the level scene, and reads the level's label.</summary>
-	static string LevelOpened(float seconds)
-	{
-		Assert.True(Host.RunUntil(() => Host.CurrentScene == "game", seconds));
-		Host.Run(0.1f);
-		return MainFlowController.currentFlowController.testText.text;
-	}
-
 	[Fact]
 	public void FirstPlay_StartPlaysTheIntro_AndClearsTheSave()
 	{

@@ -29,6 +29,14 @@ public abstract class GameTest : IDisposable
 
 	protected string Output { get { return string.Join("\n", lines); } }
 
+	/// <summary>Runs until a cutscene's end has opened the level scene, and reads the level's label.</summary>
+	protected static string LevelOpened(float seconds)
+	{
+		Xunit.Assert.True(Host.RunUntil(() => Host.CurrentScene == "game", seconds));
+		Host.Run(0.1f);
+		return MainFlowController.currentFlowController.testText.text;
+	}
+
 	public void Dispose()
 	{
 		Host.Reset();
