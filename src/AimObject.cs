@@ -99,13 +99,14 @@ public class AimObject : MonoBehaviour {
 	/// </summary>
 	public Transform objectToScale;
 	/// <summary>
-	/// If no player is found the object is destroyed, but Update may still run this frame and would
-	/// dereference the null player.
+	/// If no player is found the object is destroyed, and switched off so that Update does not run
+	/// this frame with the null player.
 	/// </summary>
 	private void Start(){
 		player = MainFlowController.currentFlowController.playerController;
 		if(player == null){
 			DestroyFromGame();
+			enabled = false;
 		}
 		// Unsubscribed in OnDestroy; keep both in step or death will call into a destroyed target.
 		MainFlowController.currentFlowController.death += OffAim;
@@ -133,12 +134,15 @@ public class AimObject : MonoBehaviour {
 		AimActiveObject.transform.forward = -(this.transform.position - player.CameraParent.position);
 	}
 	public void OffAim(){
+		// A pending re-arm would bring the target back after this.
+		if (reArm != null) StopCoroutine(reArm);
 		myState = aimStates.none;
 		AimNotActiveObject.gameObject.SetActive(false);
 		AimActiveObject.gameObject.SetActive(false);
 	}
+	private Coroutine reArm;
 	public void OnAimAfterSmallRandomTime(){
-		StartCoroutine(WaitSomeTimeToActive());
+		reArm = StartCoroutine(WaitSomeTimeToActive());
 	}
 	public void OnAim(){
 		myState = aimStates.notActive;
@@ -225,7 +229,7 @@ public class AimObject : MonoBehaviour {
 			// WaitSomeTimeToActive resets it to notActive.
 			myState = aimStates.destroy;
 			if(!doNotActiveAfterHit){
-				StartCoroutine(WaitSomeTimeToActive());
+				reArm = StartCoroutine(WaitSomeTimeToActive());
 			}
 		}
 		// Hit fires on every impact, fatal or not, after the state has been updated.
@@ -264,13 +268,13 @@ public class AimObject : MonoBehaviour {
 		audio.Stop();
 	}
 	/// <summary>
-	/// Reset on every enable: markers hidden, the scale shrunk by a previous death restored from
-	/// startScale, and lock-on re-armed.
+	/// Reset on every enable: markers hidden, the scale shrunk by a previous death (of objectToScale
+	/// when one is assigned) restored from startScale, and lock-on re-armed.
 	/// </summary>
 	private void OnEnable(){
 		AimNotActiveObject.gameObject.SetActive(false);
 		AimActiveObject.gameObject.SetActive(false);
-		transform.localScale = startScale;
+		(objectToScale != null ? objectToScale : transform).localScale = startScale;
 		myState = aimStates.notActive;
 	}
 	void OnDestroy(){

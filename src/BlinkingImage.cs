@@ -23,6 +23,8 @@ public class BlinkingImage : MonoBehaviour {
         {
             working = true;
             image.gameObject.SetActive(true);
+            // A cycle still fading out after Off is dropped, so only one cycle runs.
+            Go.killAllTweensWithTarget(image);
             // blinkWay 1 fades to clear and -1 fades to white; each finished tween flips it and
             // starts the next.
             ChankeBlinkWay();

@@ -48,6 +48,10 @@ public class ChangeMapUIPosition : MonoBehaviour {
 
     void OnDestroy()
     {
+        if (sMarker == null)
+        {
+            return;
+        }
         if (myButtonType == ButtonType.next)
         {
             sMarker.markerAction -= ActionNext;

@@ -232,8 +232,8 @@ public class FreeMode : MonoBehaviour {
 
             if (curTun.obstacleDifficults != null && curTun.obstacleDifficults.Count > 0)
             {
-                // Fills the difficulty budget with random obstacles. If every obstacle costs more
-                // than the budget and it stays above 3, this loop never ends.
+                // Fills the difficulty budget with random obstacles. A remainder that no obstacle
+                // fits any more is dropped, so the loop ends.
                 while (difToCreate > 0)
                 {
                     // Выбирается случайное препятствие со своей сложностью
@@ -247,6 +247,10 @@ public class FreeMode : MonoBehaviour {
                         // препятствия и добавляем препятствие 
                         difToCreate -= curDif.difficult;
                         allObstacles.Add(curDif.obstacle);
+                    }
+                    else if (!curTun.obstacleDifficults.Exists(o => o.difficult <= difToCreate))
+                    {
+                        difToCreate = 0;
                     }
 
                     // Если сложность туннеля меньше или равна 3

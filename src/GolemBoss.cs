@@ -89,11 +89,12 @@ public class GolemBoss : Boss
 
     /// <summary>
     /// The parent tunnel is read 0.2 s after start, then the boss is unparented and stays in world
-    /// space.
+    /// space; enabled again while unparented, it has been placed already and stays.
     /// </summary>
     private IEnumerator setStartPosition()
     {
         yield return new WaitForSeconds(0.2f);
+        if (transform.parent == null) yield break;
         if (mainFlowController.mainPathController != null)
         {
             myTunnel = transform.parent.GetComponent<Tunnel>();
@@ -269,8 +270,7 @@ public class GolemBoss : Boss
     {
         foreach (AimObject iter in aimListObject)
         {
-            // Plain assignment leaves Hit as each aim's only handler.
-            iter.Hit = Hit;
+            iter.Hit -= Hit;
         }
         if (MainFlowController.currentFlowController != null)
         {

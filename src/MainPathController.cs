@@ -280,11 +280,11 @@ public class MainPathController : MonoBehaviour
                         // steeply.
                         if (Vector3.Angle(Vector3.up, newForward) < 100 || Vector3.Angle(Vector3.up, newForward) > 160)
                         {
-                            returnTunel.transform.Rotate(returnTunel.transform.right, -angle * 0.5f);
+                            returnTunel.transform.Rotate(Vector3.right, -angle * 0.5f);
                         }
                         else
                         {
-                            returnTunel.transform.Rotate(returnTunel.transform.right, angle);
+                            returnTunel.transform.Rotate(Vector3.right, angle);
                         }
 
                         // The rotation alternates between parts of the same type. Each flip of
@@ -502,7 +502,7 @@ public class MainPathController : MonoBehaviour
         }
         if (obj.GetComponent<Rigidbody>())
         {
-            AddmotionToDynamic(obj);
+            AddmotionToDynamic(obj, tunnel);
         }
     }
 
@@ -630,7 +630,7 @@ public class MainPathController : MonoBehaviour
         obj.transform.rotation = rotation;
     }
 
-    void AddmotionToDynamic(GameObject obj)
+    void AddmotionToDynamic(GameObject obj, Tunnel lastTunnel)
     {
         Vector3 torque = new Vector3(UnityEngine.Random.value, UnityEngine.Random.value, UnityEngine.Random.value ) * 90f;
         // Impulse opposite the newest tunnel's forward, so dynamic pieces are thrown back toward
@@ -692,10 +692,10 @@ public class MainPathController : MonoBehaviour
                     this.mainObject.transform.position += forDistance * allExistedTunels[this.mainObject.currentTunelId].transform.forward;
 
                     this.mainObject.dirrection = allExistedTunels[this.mainObject.currentTunelId].transform.forward;
-                    // Progress without loops is judged by whether the next tunnel is a cycle
-                    // tunnel. The total length only grows while the current tunnel is a cycle
-                    // tunnel, so looping stretches the bar's denominator.
-                    if (!this.allExistedTunels[mainObject.currentTunelId + 1].mySet.cycleTunnel)
+                    // Progress without loops counts only outside cycle tunnels. The total length
+                    // only grows while the current tunnel is a cycle tunnel, so looping stretches
+                    // the bar's denominator.
+                    if (!this.allExistedTunels[mainObject.currentTunelId].mySet.cycleTunnel)
                     {
                         this.mainObject.PositionInPathWithOutLoops += forDistance;
                     }

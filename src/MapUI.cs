@@ -47,11 +47,12 @@ public class MapUI : MonoBehaviour
 	}
 
     /// <summary>
-    /// MoveNext and MovePrevious clamp the index to the list bounds before moving.
+    /// MoveNext and MovePrevious clamp the index to the list bounds before moving, and keep it
+    /// while a move still runs.
     /// </summary>
     public void MoveNext()
     {
-        if (currentIndex < positions.Count - 1)
+        if (!busy && currentIndex < positions.Count - 1)
         {
             currentIndex++;
         }
@@ -62,7 +63,7 @@ public class MapUI : MonoBehaviour
 
     public void MovePrevious()
     {
-        if (currentIndex > 0)
+        if (!busy && currentIndex > 0)
         {
             currentIndex--;
         }

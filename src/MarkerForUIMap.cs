@@ -12,6 +12,7 @@ public class MarkerForUIMap : SimpleMarkerForUIImage {
 	public Vector2 HightRange;
 	public bool justOneCanWork;
 	static bool justOneMarker=false;
+	bool holdsJustOneMarker;
 
 	protected override void AfterStart() {
 		// Panel bottom and top in y, e.g. y 2 and height 4 give the span 0 to 4.
@@ -32,7 +33,7 @@ public class MarkerForUIMap : SimpleMarkerForUIImage {
 		if(dist==0){
 			if(col.tag=="Eyes"){
 				markerIn();
-				justOneMarker=true;
+				justOneMarker=holdsJustOneMarker=true;
 				watched=true;
 				if(image==null)
 					if(markerAction!=null)
@@ -41,11 +42,12 @@ public class MarkerForUIMap : SimpleMarkerForUIImage {
 				collide=true;
 			}
 		}else if(col.tag=="Eyes"){
-					markerIn();
+					if(!collide)
+						markerIn();
 					collide=true;
 				
 					if(dist>Vector3.Distance(transform.position,col.transform.position)){
-						justOneMarker=true;
+						justOneMarker=holdsJustOneMarker=true;
 						watched=true;
 						if(image==null)
 						if(markerAction!=null)
@@ -74,8 +76,9 @@ public class MarkerForUIMap : SimpleMarkerForUIImage {
 		collide=false;
 			markerOut();
 			watched=false;
-			// Leaving also releases the shared flag.
-			justOneMarker=false;
+			// Leaving also releases the shared flag, if this marker took it.
+			if(holdsJustOneMarker)
+				justOneMarker=holdsJustOneMarker=false;
 		}
 	}
 	

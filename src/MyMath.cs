@@ -19,9 +19,9 @@ public class MyMath   {
 		float hip=Vector3.Distance(lineP1,point);
 		
 		
-		// Rounding can make the difference slightly negative for points on the line, and Sqrt then
-		// returns NaN.
-		return Mathf.Sqrt( hip*hip-firstRayMagnitude*firstRayMagnitude);
+		// Rounding can make the difference slightly negative for points on the line, so it is
+		// clamped at 0 before Sqrt.
+		return Mathf.Sqrt( Mathf.Max(0, hip*hip-firstRayMagnitude*firstRayMagnitude));
 
 
 	}

@@ -152,9 +152,9 @@ public class NotificationController : MonoBehaviour {
 
 
 
-		// Full fade-in only when the panel is hidden or fading out. If it is visible or fading in,
-		// the text is swapped and the visible time restarts.
-		if (noteState == showNotificationStates.notWorking || noteState == showNotificationStates.makeNotVisible) {
+		// Full fade-in unless the panel is fully shown. If it is, the text is swapped and the
+		// visible time restarts.
+		if (noteState != showNotificationStates.workind) {
 			try {
 				StartCoroutine (NotificationThread (time, 0.5f, note));
 			} catch (System.Exception) {}
@@ -205,6 +205,7 @@ public class NotificationController : MonoBehaviour {
 	
 	public void HideUpNotification(){
 		StopAllCoroutines ();
+		noteState = showNotificationStates.notWorking;
 		MyMath.killAllTweens (NotificationPanel.transform);
 		MyMath.HidePanel (NotificationPanel.transform, 0.1f);
 		NotificationPanel.gameObject.SetActive (false);

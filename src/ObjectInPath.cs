@@ -73,6 +73,7 @@ public class ObjectInPath : MonoBehaviour {
 
 
 	public void OffSpeed(float time){
+		cantCahngeSpeedInUpdate = true;
 		mFlowController.changeSpeed -= changeSpeed;
 		GoTweenConfig conf = new GoTweenConfig ().floatProp ("speed", 0f);
 		conf.easeType=GoEaseType.Linear;

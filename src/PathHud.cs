@@ -66,7 +66,7 @@ public class PathHud : MonoBehaviour
         // not change the result.
         instantiatedICO.transform.localScale = new Vector3(1, 1, 1);
         instantiatedICO.transform.localRotation = Quaternion.Euler(0, 0, 0);
-        instantiatedICO.transform.localPosition = new Vector3(calcX, 0, instantiatedICO.transform.position.z);
+        instantiatedICO.transform.localPosition = new Vector3(calcX, 0, 0);
         
     }
 }

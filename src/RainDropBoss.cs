@@ -67,6 +67,7 @@ public class RainDropBoss : Boss
         else
         {
             switchOff();
+            return;
         }
         aimObject.Hit += Hit;
         currentHealth = maxHealth;
@@ -127,6 +128,7 @@ public class RainDropBoss : Boss
     private IEnumerator setStartPosition()
     {
         yield return new WaitForSeconds(0.2f);
+        if (transform.parent == null) yield break;
         if (mainFlowController.mainPathController != null)
         {
             myStartTunnel = transform.parent.GetComponent<Tunnel>();
@@ -345,9 +347,10 @@ public class RainDropBoss : Boss
     {
         if (currentHealth <= 0)
         {
-            // Stops the attack cycle, the laughing and the middle bombs. The fly-out coroutine
-            // starts after this so it keeps running.
+            // Stops the attack cycle, the laughing and the middle bombs, and turns the aim off.
+            // The fly-out coroutine starts after this so it keeps running.
             StopAllCoroutines();
+            aimObject.OffAim();
             StartCoroutine(outCicleAfterSomeSmallTime());
             animator.enabled = true;
             animator.SetTrigger(DeathTrigger);

@@ -73,10 +73,11 @@ public class SimpleMarker : Marker {
 				collide=true;
 			}
 		}else if(col.tag=="Eyes"){
-			markerIn();
+			if(!collide)
+				markerIn();
 			collide=true;
 			// With dist set, the gaze must be nearer than dist. Otherwise the check repeats every
-			// 0.2 s while inside.
+			// 0.2 s while inside, and markerIn has fired once on entry.
 			if(dist>Vector3.Distance(transform.position,col.transform.position)){
 				watched=true;
 				if(srsi==null)

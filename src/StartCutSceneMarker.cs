@@ -39,7 +39,10 @@ public class StartCutSceneMarker : MonoBehaviour
 
     void OnDestroy()
     {
-        sMarker.markerAction -= OpenLevel;
+        if (sMarker != null)
+        {
+            sMarker.markerAction -= OpenLevel;
+        }
     }
 
     void HideAllMenu()

@@ -58,6 +58,9 @@ public class StartGameMarker : MonoBehaviour
 
     void OnDestroy()
     {
-        sMarker.markerAction -= StartLevel;
+        if (sMarker != null)
+        {
+            sMarker.markerAction -= StartLevel;
+        }
     }
 }

@@ -33,7 +33,8 @@ public class TestSkyBoxesMarker : MonoBehaviour
 
 	void OnDestroy ()
 	{
-		sMarker.markerAction -= NextSky;
+		if (sMarker != null)
+			sMarker.markerAction -= NextSky;
 	}
 
 }

@@ -240,10 +240,14 @@ public class UpgradeButton : MonoBehaviour {
 
     void OnDestroy()
     {
-        SMarkerMain.markerAction -= Action;
-        SMarkerMain.markerIn -= InAction;
-        SMarkerMain.markerOut -= OutAction;
-        SMarkerBuy.markerAction -= BuyAction;
+        // Without SMarkerMain, Init subscribed nothing to the markers.
+        if (SMarkerMain != null)
+        {
+            SMarkerMain.markerAction -= Action;
+            SMarkerMain.markerIn -= InAction;
+            SMarkerMain.markerOut -= OutAction;
+            SMarkerBuy.markerAction -= BuyAction;
+        }
 
         // SpendMoney is static; left subscribed, a destroyed button would still be called.
         DataSave.SpendMoney -= getData;

@@ -45,7 +45,10 @@ namespace Evtebex.Utils {
         const float RoundLevel = 10000.0f;
 
         public bool Equals(Vector3 v1, Vector3 v2) {
-            return v1 == v2;
+            // Compared at the same four decimals as the hash, so equal vectors hash alike.
+            return Mathf.Round(v1.x * RoundLevel) == Mathf.Round(v2.x * RoundLevel)
+                && Mathf.Round(v1.y * RoundLevel) == Mathf.Round(v2.y * RoundLevel)
+                && Mathf.Round(v1.z * RoundLevel) == Mathf.Round(v2.z * RoundLevel);
         }
 
         public int GetHashCode(Vector3 v) {
