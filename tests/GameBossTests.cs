@@ -143,6 +143,12 @@ public class GameBossTests : LevelTest
 		Assert.Equal(hits.Last().t + 1, back, 1);
 		Assert.Equal("music: deep caves", Flow.mainMusic.clip.name);
 		Assert.True(Until(() => Runner.speed > 5, 1));
+		// switched off and on again once placed, it stays where it stands
+		var at = b.transform.position;
+		b.gameObject.SetActive(false);
+		b.gameObject.SetActive(true);
+		Fly(0.3f);
+		Assert.Equal(at, b.transform.position);
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -150,6 +156,7 @@ public class GameBossTests : LevelTest
 	public void RainDrop_IsChasedThroughItsCycle_BombsAndStreams_AndLetsThePathOutAfter2Hits()
 	{
 		var b = Reach<RainDropBoss>(3);
+		b.aimObject.doNotActiveAfterHit = false;
 		Vector3 parked = b.transform.position;
 		Fly(1);
 		Assert.Equal(parked, b.transform.position);
@@ -173,6 +180,7 @@ public class GameBossTests : LevelTest
 		Assert.NotNull(Field<Coroutine>(b, "middle"));
 		Assert.True(Until(() => hits.Count == 2, 20));
 		Assert.Equal(0, hits[1].health);
+		Assert.Equal(AimObject.aimStates.none, b.aimObject.myState);
 		Assert.Equal(2, b.aimObject.Lives);
 		Assert.Equal("Death", b.animator.lastTrigger);
 		Assert.True(Until(() => outOfCycle > 0, 3));
@@ -181,6 +189,7 @@ public class GameBossTests : LevelTest
 		Assert.True(Runner.speed > 30, "the path never stopped");
 		Assert.True(Until(() => !b.gameObject.activeSelf, 5.1f));
 		Assert.Equal(outOfCycle + 5, Time.time, 1);
+		Assert.Equal(2, hits.Count);
 		Assert.True(Until(() => SetNow == "Still Water", 15));
 		Assert.Empty(Host.Exceptions);
 	}

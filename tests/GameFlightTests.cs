@@ -90,6 +90,13 @@ public class GameFlightTests : LevelTest
 		Assert.True(axis.magnitude < tunnel.TunnelR, "the craft stays in the tunnel");
 		// notices, shake, projection, fake fog, skybox
 		Assert.Superset(new HashSet<string> { "Level 1: Stone Caves", "Upper Caves", "Fork", "small tunnel ahead", "Narrow Pass", "Danger Ahead!!!" }, notes);
+		// a notice that comes while the last one fades in is shown in full too
+		Flow.NoteController.HideUpNotification();
+		Flow.simpleNotification("Attention!", 2);
+		Fly(0.2f);
+		Flow.simpleNotification("Danger Ahead!!!", 2);
+		Fly(0.6f);
+		Assert.Equal(1, Flow.NoteController.textBox.color.a);
 		Assert.True(shook);
 		Assert.True(fogTurned);
 		Assert.Equal(-0.25f, G.gaze.camera.projectionMatrix[0, 2], 3);

@@ -226,6 +226,17 @@ public class GameRulesTests : LevelTest
 		Assert.True(Until(() => aim.transform.localScale == Vector3.zero, 0.6f));
 		Assert.True(Until(() => !aim.gameObject.activeSelf, 0.6f));
 		Assert.Equal(fell + 1, Time.time, 1);
+		// a target that shrinks a child of its own gets the child back when it is woken again
+		Transform body = null;
+		Host.Build(() => body = Kit.Visual("Body", aim.transform).transform);
+		aim.gameObject.SetActive(true);
+		aim.objectToScale = body;
+		aim.Lives = 1;
+		hold(60, 0, 0.1f);
+		Assert.True(Until(() => !aim.gameObject.activeSelf, 2.5f));
+		Assert.Equal(Vector3.zero, body.localScale);
+		aim.gameObject.SetActive(true);
+		Assert.Equal(Vector3.one, body.localScale);
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -256,6 +267,11 @@ public class GameRulesTests : LevelTest
 		foreach (var t in free.allSetups) t.obstacleDifficults = t.obstacleDifficults.Where(d => d.difficult == 2).ToList();
 		free.makeTunnel();
 		Assert.Equal(2, set.obstacles.Sum(o => cost.TryGetValue(o, out int c) ? c : 0));
+		// a remainder above 3 that every obstacle costs more than is dropped too
+		foreach (var t in free.allSetups) t.obstacleDifficults = t.obstacleDifficults.Select(d => new FreeMode.ObstacleDifficult { obstacle = d.obstacle, difficult = 5 }).ToList();
+		typeof(FreeMode).GetField("difficult", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(free, 9);
+		Assert.True(System.Threading.Tasks.Task.Run(free.makeTunnel).Wait(5000), "the tunnel is made");
+		Assert.Single(set.obstacles.Except(pickups));
 	}
 
 	[Fact]

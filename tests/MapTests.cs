@@ -49,6 +49,8 @@ public class MapTests : GameTest
 		M.Next();
 		Assert.False(M.previous.Hide);
 		Assert.True(M.previous.GetComponent<Collider>().enabled);
+		// a scroll button without a marker (only greyed on and off) leaves with the scene
+		Host.Build(() => Kit.Obj("Plain").Add<ChangeMapUIPosition>());
 
 		M.LookAt(M.levels[1], "look at Level 2", 1.4f);
 		Assert.True(M.cutscenes[1].isPlaying);
@@ -56,6 +58,7 @@ public class MapTests : GameTest
 		Assert.Same(M.cutscenes[1].transform, M.rig.transform.parent.parent);
 		Assert.False(M.arrow.gameObject.activeSelf);
 		Assert.Equal("Level 2", LevelOpened(8f));
+		Assert.Empty(Host.Exceptions);
 		M.Open();
 		M.LookAt(M.freeMode, "look at Free Mode", 1.3f);
 		Assert.Equal("game", Host.CurrentScene);
