@@ -676,10 +676,13 @@ public class MainPathController : MonoBehaviour
                         ChangeParametrInSets(allExistedTunels[mainObject.currentTunelId + 1]);
                     }
                     // Cycle tunnels repeat with the same set, so parameters are applied again only
-                    // when the cycle set's name differs from the last cycle entered.
+                    // when the cycle set's name differs from the last cycle entered, and only here
+                    // when the change of set above has not applied them already.
                     if (allExistedTunels[this.mainObject.currentTunelId + 1].mySet.cycleTunnel)
                     {
-                        if (lastTunnelNameifCycle != allExistedTunels[this.mainObject.currentTunelId + 1].mySet.name)
+                        if (lastTunnelNameifCycle != allExistedTunels[this.mainObject.currentTunelId + 1].mySet.name
+                            && allExistedTunels[this.mainObject.currentTunelId + 1].mySet.type == allExistedTunels[this.mainObject.currentTunelId].mySet.type
+                            && allExistedTunels[this.mainObject.currentTunelId + 1].mySet.name == allExistedTunels[this.mainObject.currentTunelId].mySet.name)
                         {
                             ChangeParametrInSets(allExistedTunels[this.mainObject.currentTunelId + 1]);
                         }

@@ -12,7 +12,6 @@ public class MarkerForUIMap : SimpleMarkerForUIImage {
 	public Vector2 HightRange;
 	public bool justOneCanWork;
 	static bool justOneMarker=false;
-	bool holdsJustOneMarker;
 
 	protected override void AfterStart() {
 		// Panel bottom and top in y, e.g. y 2 and height 4 give the span 0 to 4.
@@ -33,7 +32,7 @@ public class MarkerForUIMap : SimpleMarkerForUIImage {
 		if(dist==0){
 			if(col.tag=="Eyes"){
 				markerIn();
-				justOneMarker=holdsJustOneMarker=true;
+				justOneMarker=true;
 				watched=true;
 				if(image==null)
 					if(markerAction!=null)
@@ -47,7 +46,7 @@ public class MarkerForUIMap : SimpleMarkerForUIImage {
 					collide=true;
 				
 					if(dist>Vector3.Distance(transform.position,col.transform.position)){
-						justOneMarker=holdsJustOneMarker=true;
+						justOneMarker=true;
 						watched=true;
 						if(image==null)
 						if(markerAction!=null)
@@ -76,9 +75,8 @@ public class MarkerForUIMap : SimpleMarkerForUIImage {
 		collide=false;
 			markerOut();
 			watched=false;
-			// Leaving also releases the shared flag, if this marker took it.
-			if(holdsJustOneMarker)
-				justOneMarker=holdsJustOneMarker=false;
+			// Leaving also releases the shared flag.
+			justOneMarker=false;
 		}
 	}
 	

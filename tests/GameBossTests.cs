@@ -166,8 +166,11 @@ public class GameBossTests : LevelTest
 		Flow.startCycleTunnel += () => cycle = true;
 		Flow.offTunnelCycle += () => outOfCycle = Time.time;
 		CountHits(b, b.aimObject);
+		int starts = 0;
+		Flow.startBoss += () => starts++;
 		Assert.True(Until(() => fight > 0, 20));
 		Assert.True(cycle);
+		Assert.Equal(1, starts);
 		Assert.True(b.fuelAndRocketSpawner.enabled);
 		Assert.True(Until(() => Flow.mainMusic.clip == b.BossMusic, 0.5f));
 		float speed = Runner.speedIWant;
