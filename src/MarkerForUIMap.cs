@@ -12,6 +12,7 @@ public class MarkerForUIMap : SimpleMarkerForUIImage {
 	public Vector2 HightRange;
 	public bool justOneCanWork;
 	static bool justOneMarker=false;
+	bool holdsJustOneMarker;
 
 	protected override void AfterStart() {
 		// Panel bottom and top in y, e.g. y 2 and height 4 give the span 0 to 4.
@@ -19,7 +20,7 @@ public class MarkerForUIMap : SimpleMarkerForUIImage {
 		HightRange.y = panel.position.y + panel.rect.height*0.5f;
 		
 		// Firing the action releases the shared flag so another marker can be taken.
-		markerAction+=()=>{ justOneMarker=false;};
+		markerAction+=()=>{ justOneMarker=holdsJustOneMarker=false;};
 		
 	}
 	void OnTriggerEnter(Collider col){
@@ -32,7 +33,7 @@ public class MarkerForUIMap : SimpleMarkerForUIImage {
 		if(dist==0){
 			if(col.tag=="Eyes"){
 				markerIn();
-				justOneMarker=true;
+				justOneMarker=holdsJustOneMarker=true;
 				watched=true;
 				if(image==null)
 					if(markerAction!=null)
@@ -46,7 +47,7 @@ public class MarkerForUIMap : SimpleMarkerForUIImage {
 					collide=true;
 				
 					if(dist>Vector3.Distance(transform.position,col.transform.position)){
-						justOneMarker=true;
+						justOneMarker=holdsJustOneMarker=true;
 						watched=true;
 						if(image==null)
 						if(markerAction!=null)
@@ -75,9 +76,16 @@ public class MarkerForUIMap : SimpleMarkerForUIImage {
 		collide=false;
 			markerOut();
 			watched=false;
-			// Leaving also releases the shared flag.
-			justOneMarker=false;
+			// Leaving also releases the shared flag, if this marker took it.
+			if(holdsJustOneMarker)
+				justOneMarker=holdsJustOneMarker=false;
 		}
+	}
+
+	// A marker switched off or destroyed while it holds the shared flag releases it.
+	void OnDisable(){
+		if(holdsJustOneMarker)
+			justOneMarker=holdsJustOneMarker=false;
 	}
 	
 }
