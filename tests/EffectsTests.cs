@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using E = EffectsScene;
 
-/// <summary>The effects demo (job 23).</summary>
+/// <summary>The effects demo.</summary>
 public class EffectsTests : GameTest
 {
 	static string Live()

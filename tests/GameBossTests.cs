@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using G = GameScene;
 
-/// <summary>The four bosses (jobs 11-14), fought through their levels, with their health rules.</summary>
+/// <summary>The four bosses, fought through their levels, with their health rules.</summary>
 public class GameBossTests : LevelTest
 {
 	float fight = -1, back = -1;

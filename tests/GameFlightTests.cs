@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using G = GameScene;
 
-/// <summary>The level start (job 6), the flight (7), obstacles and hits (8), pickups (9), rockets (10).</summary>
+/// <summary>The level start, the flight, obstacles and hits, pickups and rockets.</summary>
 public class GameFlightTests : LevelTest
 {
 	[Fact]

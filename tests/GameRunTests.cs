@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using G = GameScene;
 
-/// <summary>Cycles and stops (job 15), landing (16), death (17), free mode (18) and the voice lines (22).</summary>
+/// <summary>Cycles and stops, landing, death, free mode and the voice lines.</summary>
 public class GameRunTests : LevelTest
 {
 	[Fact]

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 using M = MapScene;
 
-/// <summary>The level map (job 4) and the upgrade shop (job 5).</summary>
+/// <summary>The level map and the upgrade shop.</summary>
 public class MapTests : GameTest
 {
 	static bool ArrowShown { get { return M.arrow.gameObject.activeSelf && M.arrow.GetComponent<Renderer>().enabled; } }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>The gaze markers (job 3) and their fill and fire rules.</summary>
+/// <summary>The gaze markers and their fill and fire rules.</summary>
 public class MarkerTests : GameTest
 {
 	Gaze gaze;

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using M = MenuScene;
 
-/// <summary>The main menu (jobs 1, 2 and its button sounds of 22).</summary>
+/// <summary>The main menu and its button sounds.</summary>
 public class MenuTests : GameTest
 {
 	static void Progress(int levels) { DataSave.LoadData(); DataSave.SetLevelFinished(levels); DataSave.SaveData(); }

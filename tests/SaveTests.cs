@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 using T = DataSave.upgradeType;
 
-/// <summary>DataSave: its record in PlayerPrefs (job 19), the upgrade lookups, buying and the best distance.</summary>
+/// <summary>DataSave: its record in PlayerPrefs, the upgrade lookups, buying and the best distance.</summary>
 public class SaveTests : GameTest
 {
 	/// <summary>A new start of the program: PlayerPrefs read again from its file and DataSave not loaded yet.</summary>

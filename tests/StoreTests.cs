@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using S = StoreScene;
 
-/// <summary>The purchase panel (job 20) and the account panel (job 21).</summary>
+/// <summary>The purchase panel and the account panel.</summary>
 public class StoreTests : GameTest
 {
 	static BuyPanelScript B { get { return S.buyPanel; } }
