@@ -165,7 +165,7 @@ public class MainPathController : MonoBehaviour
     /// </summary>
     IEnumerator CheckTunelsCycle()
     {
-        yield return new WaitForSeconds(0.1f);
+        yield return new WaitForSeconds(cycleTime);
         if (mainFlowController != null && mainObject != null)
         {
             this.checkToCreatePart();

@@ -99,7 +99,7 @@ public class UpgradeButton : MonoBehaviour {
     }
 
     /// <summary>
-    /// UpgradedState comes from the next upgrade's inId; 5 is treated as the top level.
+    /// UpgradedState comes from the next upgrade's inId; maxBuyCount is treated as the top level.
     /// </summary>
     private void getData()
     {
@@ -115,13 +115,13 @@ public class UpgradeButton : MonoBehaviour {
     {
         // These flags and objects are never reset in this class once set. The zero alpha keeps the
         // red price invisible until it is faded in.
-        if (!couldBuy & UpgradedState < 5)
+        if (!couldBuy & UpgradedState < maxBuyCount)
         {
             SMarkerMain.doesNotFillMarker = true;
             notEnoufhtMoney.gameObject.SetActive(true);
             TextMoney.color = new Color(1.0f,0.0f,0.0f,0.0f);
         }
-        if (UpgradedState == 5)
+        if (UpgradedState == maxBuyCount)
         {
             SMarkerMain.doesNotFillMarker = true;
             TopGrade.gameObject.SetActive(true);
@@ -137,9 +137,10 @@ public class UpgradeButton : MonoBehaviour {
 
     private void refreshUpgradeStates()
     {
-        // Fills marks 0 to min(5, UpgradedState) - 1, so UpgradeStates needs 5 entries. Only marks
-        // new since lastUpgradedState animate: going from 2 to 3 scales only mark 2.
-        for (int i = 0; i < Mathf.Min(5, UpgradedState); i++)
+        // Fills marks 0 to min(maxBuyCount, UpgradedState) - 1, so UpgradeStates needs maxBuyCount
+        // entries. Only marks new since lastUpgradedState animate: going from 2 to 3 scales only
+        // mark 2.
+        for (int i = 0; i < Mathf.Min(maxBuyCount, UpgradedState); i++)
         {
             UpgradeStates[i].GetComponent<Image>().sprite = fillUpgradeState;
             if (i >= lastUpgradedState)
@@ -204,7 +205,6 @@ public class UpgradeButton : MonoBehaviour {
 
     private void Action()
     {
-        // maxBuyCount matches the 5 used in CheckView and refreshUpgradeStates.
         if (couldBuy && UpgradedState < maxBuyCount)
         {
             nextButton.gameObject.SetActive(true);
