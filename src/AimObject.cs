@@ -72,15 +72,15 @@ public class AimObject : MonoBehaviour {
 	/// <summary>
 	/// действие по уничтожению
 	/// </summary>
-	public Action<AimObject> ActionDestroy = new Action<AimObject>((AimObject a) => { });
+	public Action<AimObject> ActionDestroy = (AimObject a) => { };
 	/// <summary>
 	/// действие по попаданияю
 	/// </summary>
-	public Action Hit = new Action(() => { });
+	public Action Hit = () => { };
 	/// <summary>
 	/// действие по обнаружению
 	/// </summary>
-	public Action<AimObject> Detect = new Action<AimObject>((AimObject f) => { });
+	public Action<AimObject> Detect = (AimObject f) => { };
 	/// <summary>
 	/// случайное время
 	/// </summary>
@@ -198,11 +198,11 @@ public class AimObject : MonoBehaviour {
 		Vector3 side = player.Drill.position + (transform.position - player.Drill.position)*0.5f + Vector3.ProjectOnPlane(new Vector3(UnityEngine.Random.value-0.5f,UnityEngine.Random.value - 0.5f,UnityEngine.Random.value-0.5f),front).normalized*20;
 		// The rocket tweens to the side waypoint in 0.3 s, then a RocketFolower homes it onto the
 		// target for another 0.3 s and calls afterHit on arrival.
-		GoTweenConfig tween = new GoTweenConfig().position(side, false).onComplete(new Action<AbstractGoTween>((AbstractGoTween e) =>{
+		GoTweenConfig tween = new GoTweenConfig().position(side, false).onComplete((e) =>{
 			bullet.AddComponent<RocketFolower>().StartFolow(this.transform, 0.3f, () =>{
 				afterHit(bullet);
 			});
-		}));
+		});
 		tween.easeType = GoEaseType.SineInOut;
 		Go.to(bullet.transform, 0.3f, tween);
 		// Hides the explosion 2 s after launch, counted from the launch rather than the impact.

@@ -266,8 +266,7 @@ public class DataSave : MonoBehaviour
 				mainIndex=3;
 				break;
 		}
-		int currentUpgrade=data.upgrades[mainIndex];
-		return currentUpgrade;
+		return data.upgrades[mainIndex];
 	}
 
 	/// <summary>

@@ -49,7 +49,7 @@ public class Demo : MonoBehaviour {
         }
 
         //Change the prefab
-        instance = (GameObject)Instantiate(effects[selected], transform.position, Quaternion.identity);
+        instance = Instantiate(effects[selected], transform.position, Quaternion.identity);
 
         //Checks if effect is looped
         if (instance.GetComponent<ParticleAutoDestruction>() != null)

@@ -80,8 +80,8 @@ public class DrillController : MonoBehaviour {
 	private void Landing(){
 		// Fades the loop to silence over 2 s while the shut-down sound plays; the engine is not
 		// stopped.
-		GoTweenConfig volConfig = new GoTweenConfig().floatProp("volume", 0f, false).onComplete(new System.Action<AbstractGoTween>((AbstractGoTween e) => {
-		}));
+		GoTweenConfig volConfig = new GoTweenConfig().floatProp("volume", 0f, false).onComplete((e) => {
+		});
 		engineOff.Play();
 		volConfig.easeType = GoEaseType.Linear;
 		Go.to(engine, 2f, volConfig);
@@ -113,7 +113,7 @@ public class DrillController : MonoBehaviour {
 			// Effects are only spawned while slots are free, and the last spawned contact supplies
 			// the normal, point and layer used below. If none is spawned they stay zero.
 			if(maxCount>current){				
-				GameObject partic = (GameObject)Instantiate(ParticleExample, cp.point, Quaternion.LookRotation(cp.normal));
+				GameObject partic = Instantiate(ParticleExample, cp.point, Quaternion.LookRotation(cp.normal));
 				partic.transform.up = cp.normal;
 				current++;
 				StartCoroutine(WaitSomeTime());

@@ -151,7 +151,7 @@ public class Landing : MonoBehaviour {
 	public void RotateToAimGlobal(float time)
 	{
 		GoTweenConfig config = new GoTweenConfig()
-		    		.rotation(Quaternion.LookRotation((-1) * endPoint.up,drill.up),false);
+		    		.rotation(Quaternion.LookRotation(-endPoint.up,drill.up),false);
 		config.easeType = GoEaseType.Linear;
 		Go.to(drill,time,config);
 	}

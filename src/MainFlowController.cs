@@ -122,7 +122,7 @@ public class MainFlowController : MonoBehaviour {
 		// persists across scene loads and can be out of range.
 		LevelNumber = Mathf.Max(0,Mathf.Min(LevelNumber,AllMainPathControllers.Count - 1));
 		if(Test)
-			LevelNumber = Mathf.Max(new int[] {Mathf.Min(testId,AllMainPathControllers.Count - 1)});
+			LevelNumber = Mathf.Min(testId,AllMainPathControllers.Count - 1);
 		mainPathController = AllMainPathControllers[LevelNumber];
 		// Subscribed here and removed in OnDestroy so a reloaded scene does not keep handlers on a
 		// destroyed controller.

@@ -416,7 +416,7 @@ public class MainPathController : MonoBehaviour
         // example, 3 obstacles give a step of 0.3 and positions 0.15, 0.45 and 0.75. A set with no
         // obstacles, or counts that all round to zero, divides by zero here, but the loops below
         // then place nothing.
-        float step = maxObjectRange / (float)objectNotNullCount;
+        float step = maxObjectRange / objectNotNullCount;
         int counter = 0;
         // Obstacle types are interleaved round-robin, one from each type per round, so kinds
         // alternate along the tunnel instead of bunching together.
@@ -508,23 +508,22 @@ public class MainPathController : MonoBehaviour
 
     void putIntheRandomPointAtLastTunelPart(GameObject obj, Tunnel tunnel, float coef = 0.9f)
     {
-        Tunnel lastTunnel = tunnel;
-        float radius = lastTunnel.DrillAreaRadius;
-        if (!lastTunnel.ObjectCreateRadiusSquare)
+        float radius = tunnel.DrillAreaRadius;
+        if (!tunnel.ObjectCreateRadiusSquare)
         {
             // For round tunnels, x is within coef·radius and the second axis is bounded by the
             // circle's half-chord, scaled by coef again. Bonuses use 0.5 to stay near the centre.
             float x = UnityEngine.Random.Range(radius * coef, -radius * coef);
             float y  = UnityEngine.Mathf.Sqrt(radius*radius - x*x) * coef;
             float z = UnityEngine.Random.Range(-y, y);
-            obj.transform.position += x * lastTunnel.transform.right + z * lastTunnel.transform.up;
+            obj.transform.position += x * tunnel.transform.right + z * tunnel.transform.up;
         }
         else
         {
-            float x = UnityEngine.Random.Range(-lastTunnel.SquareCreateHalfLength * coef, lastTunnel.SquareCreateHalfLength * coef);
-            float y = UnityEngine.Random.Range(-lastTunnel.SquareCreateHalfHight * coef, lastTunnel.SquareCreateHalfHight * coef);
+            float x = UnityEngine.Random.Range(-tunnel.SquareCreateHalfLength * coef, tunnel.SquareCreateHalfLength * coef);
+            float y = UnityEngine.Random.Range(-tunnel.SquareCreateHalfHight * coef, tunnel.SquareCreateHalfHight * coef);
             
-            obj.transform.position += x * lastTunnel.transform.right + y * lastTunnel.transform.up;
+            obj.transform.position += x * tunnel.transform.right + y * tunnel.transform.up;
 
         }
     }
@@ -550,18 +549,17 @@ public class MainPathController : MonoBehaviour
 
     Vector3 putIntheRandomWallPointAtLastTunelPart(GameObject obj, Tunnel tunnel)
     {
-        Tunnel lastTunnel = tunnel;
         //сделали случайный вектор(4 стороны-4 варианта)
-        Vector3 UpDown = lastTunnel.transform.up * Mathf.Sign(UnityEngine.Random.value - 0.5f);
+        Vector3 UpDown = tunnel.transform.up * Mathf.Sign(UnityEngine.Random.value - 0.5f);
         // Mathf.Sign returns 1 for zero, so this fallback is never taken in practice.
         if(UpDown == Vector3.zero)
         {
-            UpDown = lastTunnel.transform.up;
+            UpDown = tunnel.transform.up;
         }
-        Vector3 RightLeft = lastTunnel.transform.right * Mathf.Sign(UnityEngine.Random.value - 0.5f);
+        Vector3 RightLeft = tunnel.transform.right * Mathf.Sign(UnityEngine.Random.value - 0.5f);
         if (RightLeft == Vector3.zero)
         {
-            RightLeft = lastTunnel.transform.right;
+            RightLeft = tunnel.transform.right;
         }
 
         // The lerp weight runs from 0.1 to 1.0, so the ray never points purely along up or down

@@ -77,7 +77,7 @@ public class MapUI : MonoBehaviour
         if (!busy)
         {
             busy = true;
-            Go.to(mapTransform, 0.6f, new GoTweenConfig().localPosition((Vector3)positions[currentIndex]).setEaseType(moveTtype).onComplete((e)=>{busy = false;}));
+            Go.to(mapTransform, 0.6f, new GoTweenConfig().localPosition(positions[currentIndex]).setEaseType(moveTtype).onComplete((e)=>{busy = false;}));
             if(Next!=null)
             {
                 // Next is greyed out on the last position and Previous on the first; On is called

@@ -36,8 +36,7 @@ public class MyMath   {
 		
 		Vector3 ProjRay1P1=Vector3.Project(lineP1- point,ray1P1);
 
-		Vector3 pointP=lineP1-ProjRay1P1;
-		return pointP;
+		return lineP1-ProjRay1P1;
 		
 	}
 

@@ -231,7 +231,7 @@ public class NotificationController : MonoBehaviour {
 		// Hides the top notification on every step, so it never overlaps the center text.
 		HideUpNotification ();
 		TextCenter.transform.localScale = new Vector3 (0, 0, 0);
-		TextCenter.GetComponent<UnityEngine.UI.Text> ().text = text [id];
+		TextCenter.text = text [id];
 
 		GoTweenConfig conf = new GoTweenConfig ().scale (1.5f).onComplete (delegate {
 			// Each completed step advances to the next string, and the text fades out after the

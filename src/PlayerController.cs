@@ -201,7 +201,7 @@ public class PlayerController : MonoBehaviour
     /// </summary>
     void Start()
     {
-        mainFlowController.RocketCount.Invoke((int)(Rocket));
+        mainFlowController.RocketCount.Invoke((int)Rocket);
     }
 
     void Update()
@@ -693,7 +693,7 @@ public class PlayerController : MonoBehaviour
     void getNuts(float nuts)
     {
         Nuts += (int)nuts;
-        mainFlowController.NutCount((int)(Nuts));
+        mainFlowController.NutCount(Nuts);
     }
 
     /// <summary>
@@ -703,7 +703,7 @@ public class PlayerController : MonoBehaviour
     void getRocket(float rocket)
     {
         Rocket += rocket;
-        mainFlowController.RocketCount((int)(Rocket));
+        mainFlowController.RocketCount((int)Rocket);
         if (Rocket <= 0)
         {
             ShotAim.GetComponent<MeshRenderer>().material = CursorNoRocket;

@@ -316,9 +316,9 @@ public class RainDropBoss : Boss
         SimpleBomb bomb = Evtebex.Utils.Singletone<Evtebex.Utils.ResourceManager>.Instance.GetFromPool<MainPathController.ObstacleToCreate.Obstacles>(MainPathController.ObstacleToCreate.Obstacles.WaterBomb.ToString()).GetComponent<SimpleBomb>();
         FireWater.Play();
         bomb.transform.position =startPosition;
-        bomb.GetComponent<SimpleBomb>().visual.localScale = new Vector3(0.1f, 0.1f, 0.1f);
+        bomb.visual.localScale = new Vector3(0.1f, 0.1f, 0.1f);
         GoTweenConfig newScaleConfig = new GoTweenConfig().scale(_scaleFactor,false);
-        Go.to(bomb.GetComponent<SimpleBomb>().visual.transform, 0.5f, newScaleConfig);
+        Go.to(bomb.visual, 0.5f, newScaleConfig);
         MoveObjectInTheWay moveInTheWayScript = bomb.GetComponent<MoveObjectInTheWay>();
         if (moveInTheWayScript == null)
         {
@@ -327,7 +327,7 @@ public class RainDropBoss : Boss
          moveInTheWayScript.MoveObject(speed * forward + (aimPoint - startPosition).normalized* power);
         bomb.Init(mainFlowController);
         bomb.BurstAftersomeTime(burstTime);
-        bomb.GetComponent<SimpleBomb>().bombDetectRadius =(int)_scaleFactor;
+        bomb.bombDetectRadius =(int)_scaleFactor;
         if (!Enable)
         {
             bomb.gameObject.SetActive(false);

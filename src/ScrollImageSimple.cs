@@ -24,7 +24,7 @@ public class ScrollImageSimple : MonoBehaviour {
 
 	void Start () {
 		_lastRange=range;
-		MeshFilter mesh=(MeshFilter)gameObject.GetComponent("MeshFilter");
+		MeshFilter mesh=GetComponent<MeshFilter>();
 		// MeshFilter.mesh returns this object's own mesh instance, so edits don't reach other
 		// renderers sharing the asset.
 		viewedModel=mesh.mesh;

@@ -28,7 +28,7 @@ public class ScrollRadialImageSimple : ScrollImageSimple {
 
 	void Start () {
 		_lastRange=range;
-		MeshFilter mesh=(MeshFilter)gameObject.GetComponent("MeshFilter"); 
+		MeshFilter mesh=GetComponent<MeshFilter>();
 		viewedModel=mesh.mesh;
 		changeMesh();
 	}

@@ -28,7 +28,6 @@ public class StartCutSceneMarker : MonoBehaviour
         cutscene.Play();
 
         camTransform.parent = cutSceneCamera;
-        camTransform.parent = cutSceneCamera;
         // Zeroed after reparenting so the camera sits exactly at cutSceneCamera's origin.
         camTransform.localPosition = new Vector3(0, 0, 0);
 

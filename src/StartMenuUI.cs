@@ -55,8 +55,7 @@ public class StartMenuUI : MonoBehaviour
     /// </summary>
     private void getProgress()
     {
-        bool result = DataSave.isFirstPlay();
-        if (result == true)
+        if (DataSave.isFirstPlay())
         {
             StateFirstTime = stateFirstTime.first;
         }
@@ -109,7 +108,6 @@ public class StartMenuUI : MonoBehaviour
         cutscene.Play();
         // Parenting the player camera to the cutscene camera at zero local position makes it
         // follow the cutscene.
-        camTransform.parent = cutSceneCamera;
         camTransform.parent = cutSceneCamera;
         camTransform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
         // Both Start paths begin a new game, so saved progress is cleared here.
