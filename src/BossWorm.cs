@@ -174,12 +174,12 @@ public class BossWorm : Boss
         if (!worm.dead)
         {
             worm.wormsAnimators.SetTrigger(AttackTrigger);
-            bool randi = true;
+            bool idle = true;
             if (UnityEngine.Random.value > 0.5f)
             {
-                randi = false;
+                idle = false;
             }
-            worm.wormsAnimators.SetBool(IdleBoolAnimation, randi);
+            worm.wormsAnimators.SetBool(IdleBoolAnimation, idle);
             StartCoroutine(makeAttack(worm));
         }
 

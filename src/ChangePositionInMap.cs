@@ -50,9 +50,9 @@ public class ChangePositionInMap : MonoBehaviour {
     void actionOut()
     {
         // Upgrade buttons are reset before the panel fades out.
-        foreach (var variable in UpgradesPanel.GetComponentsInChildren<UpgradeButton>())
+        foreach (var button in UpgradesPanel.GetComponentsInChildren<UpgradeButton>())
         {
-            variable.DisableObjects();
+            button.DisableObjects();
         }
         MyMath.HidePanel(markerOut.transform, 0.6f);
         MyMath.HidePanelOwnColor(UpgradesPanel.transform, 0.6f);

@@ -95,9 +95,9 @@ public class DataSave : MonoBehaviour
             return;
         }
 
-		string asd=XmlUtil.XmlUtility.Obj2XmlStr(data);
+		string xml=XmlUtil.XmlUtility.Obj2XmlStr(data);
 		
-		PlayerPrefs.SetString("dataTest",asd);
+		PlayerPrefs.SetString("dataTest",xml);
 		
 		PlayerPrefs.Save();
 	}

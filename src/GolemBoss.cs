@@ -53,9 +53,9 @@ public class GolemBoss : Boss
         // Every aim starts hidden and gets maxHealth lives.
         AllEndAimsAtStart();
         currentHealth = maxHealth;
-        foreach(AimObject iter in aimListObject)
+        foreach(AimObject aim in aimListObject)
         {
-            iter.Hit += Hit;
+            aim.Hit += Hit;
         }
         StartCoroutine(showAimAfterSomeTime());
         if (MainFlowController.currentFlowController != null)
@@ -113,10 +113,10 @@ public class GolemBoss : Boss
 
     private void AllEndAimsAtStart()
     {
-        foreach(AimObject iter in aimListObject)
+        foreach(AimObject aim in aimListObject)
         {
-            iter.OffAim();
-            iter.Lives = maxHealth;
+            aim.OffAim();
+            aim.Lives = maxHealth;
         }
     }
 
@@ -268,9 +268,9 @@ public class GolemBoss : Boss
 
     protected override void AfterDestroy()
     {
-        foreach (AimObject iter in aimListObject)
+        foreach (AimObject aim in aimListObject)
         {
-            iter.Hit -= Hit;
+            aim.Hit -= Hit;
         }
         if (MainFlowController.currentFlowController != null)
         {

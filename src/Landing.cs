@@ -76,15 +76,15 @@ public class Landing : MonoBehaviour {
 	}
 	public void EndSceneMain()
 	{
-		float distanceToPlayer = Vector3.Distance(objectFolower.position,endPoint.position);
+		float distanceLeft = Vector3.Distance(objectFolower.position,endPoint.position);
 		// Fraction of the approach already covered, clamped to 0..1; with an initial distance of
 		// 300 and 75 left it is 0.75, and the curve value at that point scales startSpeed.
-		float parametr = Mathf.Max(Mathf.Min(1f,(1 - distanceToPlayer / this.distanceToPlayer)),0);
-		float currentSpeed = drillSpeed.Evaluate(parametr) * startSpeed;
+		float progress = Mathf.Max(Mathf.Min(1f,(1 - distanceLeft / this.distanceToPlayer)),0);
+		float currentSpeed = drillSpeed.Evaluate(progress) * startSpeed;
 		// Beyond minDistToCamera the camera keeps following; inside it the landing tween takes
 		// over. cantland is only set after the coroutine's two-second wait, so until then every
 		// frame starts another landWithTween.
-		if(distanceToPlayer > minDistToCamera)
+		if(distanceLeft > minDistToCamera)
 		{
 			MoveCamera(currentSpeed);
 
@@ -96,7 +96,7 @@ public class Landing : MonoBehaviour {
 		}
 		// Runs once, the first frame within distToLand: pushes the drill along endPoint.up, turns
 		// it to face down onto the site and hands off slowing to the player controller.
-		if(!nearlyStoped && distanceToPlayer < distToLand)
+		if(!nearlyStoped && distanceLeft < distToLand)
 		{
 			constantForce.enabled = true;
 			constantForce.force = constantForcePower * endPoint.up;

@@ -194,9 +194,9 @@ public class MainFlowController : MonoBehaviour {
 	{
 		// Each fog change creates its own GameObject to run a ChangeFog component, so several
 		// changes can overlap.
-		GameObject toInstantly = new GameObject("changeFog");
-		ChangeFog tf = toInstantly.AddComponent<ChangeFog>();
-		tf.Change(color,playerController,start,end);
+		GameObject fogObject = new GameObject("changeFog");
+		ChangeFog fogChanger = fogObject.AddComponent<ChangeFog>();
+		fogChanger.Change(color,playerController,start,end);
 	}
 
 	void OnDestroy()
@@ -234,22 +234,22 @@ public class MainFlowController : MonoBehaviour {
 		// Switching to fight music needs a clip; switching back always uses mainAudio.
 		if(clip!=null || !toFight)
 		{
-			AudioClip ac;
+			AudioClip nextClip;
 			if(toFight)
-				 ac= clip;
+				 nextClip= clip;
 			else
-				ac = mainAudio;
+				nextClip = mainAudio;
 
 			// Fades out over 0.3 s, then swaps the clip, restarts it from the beginning and fades
 			// it back in to full volume over 0.3 s.
 			GoTweenConfig config = new GoTweenConfig()
 				.floatProp("volume",0,false).onComplete((e)=>
-					{	mainMusic.clip = ac;
+					{	mainMusic.clip = nextClip;
 						mainMusic.time = 0;
 						mainMusic.Play();
-						GoTweenConfig config2 = new GoTweenConfig()
+						GoTweenConfig fadeInConfig = new GoTweenConfig()
 				    		.floatProp("volume",1,false);
-						Go.to(mainMusic,0.3f,config2);
+						Go.to(mainMusic,0.3f,fadeInConfig);
 					});
 			Go.to(mainMusic,0.3f,config);
 		}

@@ -355,13 +355,13 @@ public class MainPathController : MonoBehaviour
 
     void CreateBetweenTunnels(Tunnel tunnelFirst, Tunnel tunnelNext)
     {
-        var newPos = ResourceManager.Instance.GetFromPool<TunnelHelps>(TunnelHelps.betweenTunnels.ToString() + "_" + tunnelFirst.mySet.setting.ToString());
-        newPos.transform.position = tunnelNext.startPoint;
+        var betweenPiece = ResourceManager.Instance.GetFromPool<TunnelHelps>(TunnelHelps.betweenTunnels.ToString() + "_" + tunnelFirst.mySet.setting.ToString());
+        betweenPiece.transform.position = tunnelNext.startPoint;
         // The up vector is the bisector of the two tunnels' directions. The joint piece faces back
         // along the segment from the new tunnel's start to the previous tunnel's start.
-        Vector3 rotate = -Vector3.Lerp(-tunnelFirst.transform.forward, tunnelNext.transform.forward, 0.5f);
-        newPos.transform.rotation = Quaternion.LookRotation((tunnelFirst.startPoint - tunnelNext.startPoint).normalized, rotate);
-        tunnelNext.betweenTunnels = newPos;        
+        Vector3 up = -Vector3.Lerp(-tunnelFirst.transform.forward, tunnelNext.transform.forward, 0.5f);
+        betweenPiece.transform.rotation = Quaternion.LookRotation((tunnelFirst.startPoint - tunnelNext.startPoint).normalized, up);
+        tunnelNext.betweenTunnels = betweenPiece;        
     }
 
     void NewCurrentTunnelIds()
@@ -395,7 +395,7 @@ public class MainPathController : MonoBehaviour
     {
         var objectNotNullCount = 0;
         this.obstaclesInTunnelPart = new List<obstacleWithCount>();
-        var maximo = 0;
+        var maxCount = 0;
         foreach(var obstacle in tunnel.mySet.obstacles)
         {
             // The int cast truncates the float range. With min 1 and max 2, a random value from 1
@@ -403,9 +403,9 @@ public class MainPathController : MonoBehaviour
             // exactly.
             var obstacleCount = (int) UnityEngine.Random.Range(obstacle.minObjectsInTunnel, obstacle.maxObjectsInTunnel + 1);
             objectNotNullCount += obstacleCount;
-            if(maximo < obstacleCount)
+            if(maxCount < obstacleCount)
             {
-                maximo = obstacleCount;
+                maxCount = obstacleCount;
             }
             var newObject = new obstacleWithCount();
             newObject.count = obstacleCount;
@@ -420,7 +420,7 @@ public class MainPathController : MonoBehaviour
         int counter = 0;
         // Obstacle types are interleaved round-robin, one from each type per round, so kinds
         // alternate along the tunnel instead of bunching together.
-        for (int i = 0; i < maximo;i++)
+        for (int i = 0; i < maxCount;i++)
         {
             for(int j = 0; j < this.obstaclesInTunnelPart.Count; j++)
             {
@@ -428,12 +428,12 @@ public class MainPathController : MonoBehaviour
                 {
                     if (this.obstaclesInTunnelPart[j].count > i)
                     {
-                        var fff = (counter + 0.5f) * step;
-                        if (fff > maxObjectRange)
+                        var position = (counter + 0.5f) * step;
+                        if (position > maxObjectRange)
                         {
-                            fff -= maxObjectRange;
+                            position -= maxObjectRange;
                         }
-                        makeObject(this.obstaclesInTunnelPart[j].obstacle, fff, tunnel);
+                        makeObject(this.obstaclesInTunnelPart[j].obstacle, position, tunnel);
                         counter++;
                     }
                 }
@@ -571,23 +571,23 @@ public class MainPathController : MonoBehaviour
         Ray ray = new Ray(obj.transform.position, vectorUp);
         // Only hits tagged "wall" count, and the nearest one within 350 units wins. If nothing is
         // hit, the object stays where it is and its up becomes zero.
-        RaycastHit[] hit = Physics.RaycastAll(ray, 350);
+        RaycastHit[] hits = Physics.RaycastAll(ray, 350);
         float minMagnitude = 350;
-        Vector3 normal = obj.transform.position;
-        Vector3 normaliz = Vector3.zero;
-        foreach (RaycastHit hit1 in hit)
+        Vector3 wallPoint = obj.transform.position;
+        Vector3 wallNormal = Vector3.zero;
+        foreach (RaycastHit hit in hits)
         {
-            if (hit1.transform.tag == "wall"&& minMagnitude > Vector3.Distance(hit1.point, obj.transform.position))
+            if (hit.transform.tag == "wall"&& minMagnitude > Vector3.Distance(hit.point, obj.transform.position))
             {
-                normal = hit1.point;
-                minMagnitude = Vector3.Distance(hit1.point, obj.transform.position);
-                normaliz = hit1.normal;
+                wallPoint = hit.point;
+                minMagnitude = Vector3.Distance(hit.point, obj.transform.position);
+                wallNormal = hit.normal;
             }
         }
         //точка пересечения со сторонами будет точкой в которую мы помещаем объект
-        obj.transform.position = normal;
-        obj.transform.up = normaliz;
-        return normaliz;
+        obj.transform.position = wallPoint;
+        obj.transform.up = wallNormal;
+        return wallNormal;
     }
 
     void objectUpAtCenter(GameObject obj, Tunnel tunnel)
@@ -623,8 +623,8 @@ public class MainPathController : MonoBehaviour
         // This point lies half a tunnel length behind the pivot. Signs look away from it and keep
         // the wall normal as up.
         Vector3 center = tunnel.transform.position - tunnel.transform.forward * tunnel.TunnelLength * 0.5f;
-        Vector3 subtraction = obj.transform.position - center;
-        Quaternion rotation = Quaternion.LookRotation(subtraction, up);
+        Vector3 fromCenter = obj.transform.position - center;
+        Quaternion rotation = Quaternion.LookRotation(fromCenter, up);
         obj.transform.rotation = rotation;
     }
 

@@ -118,22 +118,22 @@ public class MapUI : MonoBehaviour
     public void makeAllUINotVisible()
     {
         MaskableGraphic[] graphics = UIPanel.GetComponentsInChildren<MaskableGraphic>();
-        List<MaskableGraphic> gr = new List<MaskableGraphic>();
-        foreach (var variable in graphics)
+        List<MaskableGraphic> toClear = new List<MaskableGraphic>();
+        foreach (var graphic in graphics)
         {
-            if(variable.gameObject.tag!="DontChangeColorUI")
+            if(graphic.gameObject.tag!="DontChangeColorUI")
             {
-                gr.Add(variable);
+                toClear.Add(graphic);
 
             }
         }
-        foreach (var variable in gr)
+        foreach (var graphic in toClear)
         {
-            variable.color = Color.clear;
+            graphic.color = Color.clear;
         }
-        foreach (var variable in UIPanel.GetComponentsInChildren<Collider>())
+        foreach (var col in UIPanel.GetComponentsInChildren<Collider>())
         {
-            variable.enabled = false;
+            col.enabled = false;
         }
     }
 
@@ -172,9 +172,9 @@ public class MapUI : MonoBehaviour
     {
         if (imageToView != null)
         {
-            foreach (var variable in imageToView.GetComponentsInChildren<Transform>())
+            foreach (var child in imageToView.GetComponentsInChildren<Transform>())
             {
-                variable.tag = "DontChangeColorUI";
+                child.tag = "DontChangeColorUI";
             }
         }
     }
@@ -183,9 +183,9 @@ public class MapUI : MonoBehaviour
     {
         if (imageToView != null)
         {
-            foreach (var variable in imageToView.GetComponentsInChildren<Transform>())
+            foreach (var child in imageToView.GetComponentsInChildren<Transform>())
             {
-                variable.tag = "Untagged";
+                child.tag = "Untagged";
             }
             // arrow must be assigned whenever imageToView is.
             arrow.gameObject.SetActive(true);

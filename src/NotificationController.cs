@@ -322,30 +322,30 @@ public class NotificationController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Pops the image to 1.5 and then shrinks it to 0 over 0.3 s. An unmatched type leaves sp null,
+	/// Pops the image to 1.5 and then shrinks it to 0 over 0.3 s. An unmatched type leaves sprite null,
 	/// so only the activation and fade-in happen.
 	/// </summary>
 	void TunnelCenterImageNotification (float time, centerNoteImageType type){
 		CenterImage.gameObject.SetActive (true);
 		MyMath.ShowOwnColorPanel (CenterImage.transform, 0.2f);
 		CenterImage.rectTransform.localScale = new Vector3 (0, 0, 0);
-		Sprite sp = null;
+		Sprite sprite = null;
 		switch (type) {
 		case centerNoteImageType.tunnel:
-			sp=SmallTunnelNotification;
+			sprite=SmallTunnelNotification;
 			break;
 		case centerNoteImageType.monster:
-			sp=MonsterNotification;
+			sprite=MonsterNotification;
 			break;
 		default:
 			break;
 		}
 
 
-		if (sp != null) {
-			CenterImage.rectTransform.sizeDelta = new Vector2 (sp.rect.width, sp.rect.height);
+		if (sprite != null) {
+			CenterImage.rectTransform.sizeDelta = new Vector2 (sprite.rect.width, sprite.rect.height);
 		
-			CenterImage.sprite = sp;
+			CenterImage.sprite = sprite;
 
 			GoTweenConfig conf = new GoTweenConfig ().scale (1.5f).onComplete (delegate {
 				
@@ -375,8 +375,8 @@ public class NotificationController : MonoBehaviour {
 	void MakeFlyNotification (Vector3 position, flyNotificationTypes type){
 		foreach (FlyNotificationViews view in flyNotifications) {
 			if(view.type==type){
-				UpFly up= view.panel.GetComponent<UpFly>();
-				up.StartPanel(position);
+				UpFly upFly= view.panel.GetComponent<UpFly>();
+				upFly.StartPanel(position);
 			}
 		}
 	}

@@ -184,9 +184,9 @@ public class PlayerController : MonoBehaviour
         maxHealth = DataSave.getCurrentUpgrade(maxHealth, DataSave.upgradeType.health);
         thrust = DataSave.getCurrentUpgrade(thrust, DataSave.upgradeType.speed);
         maxFuel = DataSave.getCurrentUpgrade(maxFuel, DataSave.upgradeType.fuel);
-        float mscale = DataSave.getCurrentUpgrade(1, DataSave.upgradeType.weapon, 0);
+        float aimScale = DataSave.getCurrentUpgrade(1, DataSave.upgradeType.weapon, 0);
         Rocket = DataSave.getCurrentUpgrade(Rocket, DataSave.upgradeType.weapon, 1);
-        ShotAim.localScale = new Vector3(mscale, mscale, 1);
+        ShotAim.localScale = new Vector3(aimScale, aimScale, 1);
        
         Health = maxHealth;
         Fuel = maxFuel;
@@ -334,14 +334,14 @@ public class PlayerController : MonoBehaviour
     /// </summary>
     void GetAimPosition()
     {
-        Ray r = new Ray(CameraLook.transform.position + CameraLook.transform.forward * 70, -CameraLook.transform.forward);
-        RaycastHit[] hits = Physics.RaycastAll(r, 70);
+        Ray ray = new Ray(CameraLook.transform.position + CameraLook.transform.forward * 70, -CameraLook.transform.forward);
+        RaycastHit[] hits = Physics.RaycastAll(ray, 70);
         Vector3 point = Vector3.zero;
-        foreach (RaycastHit h in hits)
+        foreach (RaycastHit hit in hits)
         {
-            if (h.transform == CapsuleColliderObj.transform)
+            if (hit.transform == CapsuleColliderObj.transform)
             {
-                point = h.point;
+                point = hit.point;
             }
         }
 
@@ -368,10 +368,10 @@ public class PlayerController : MonoBehaviour
         // Places the cursor target distanceToShotAim units from the camera along the aim
         // direction. The cursor then moves toward it at no less than maxAimSpeed*aimShotSpeedMult,
         // which is 40 units/s with the defaults, and never overshoots.
-        Vector3 point1 = (newDrillAim - CameraParent.position).normalized * distanceToShotAim + CameraParent.position;
-        float distanceToPoint = Vector3.Distance(point1, ShotAim.position);
+        Vector3 cursorTarget = (newDrillAim - CameraParent.position).normalized * distanceToShotAim + CameraParent.position;
+        float distanceToPoint = Vector3.Distance(cursorTarget, ShotAim.position);
         speedToPoint = Mathf.Max(maxAimSpeed, distanceToPoint) * aimShotSpeedMult;
-        ShotAim.position += (point1 - ShotAim.position).normalized * Mathf.Min(distanceToPoint, speedToPoint * Time.deltaTime);
+        ShotAim.position += (cursorTarget - ShotAim.position).normalized * Mathf.Min(distanceToPoint, speedToPoint * Time.deltaTime);
         ShotAim.forward = -(CameraParent.position - ShotAim.position).normalized;
         // This is the half-angle in degrees that the cursor covers as seen from the camera. With a
         // scale of 1 and distance 8, it is atan(0.0625), about 3.6°.
@@ -530,18 +530,18 @@ public class PlayerController : MonoBehaviour
     void changeAreaRadiusCollider(float radius, float length)
     {
         angularDragWhenChangeTunnel = drillRigidbody.angularDrag;
-        float h = Mathf.Abs(radius - CapsuleColliderObj.GetComponent<CapsuleCollider>().radius);
-        float t = smalTime;
-        if (h - radius >= 30)
+        float radiusChange = Mathf.Abs(radius - CapsuleColliderObj.GetComponent<CapsuleCollider>().radius);
+        float heightTime = smalTime;
+        if (radiusChange - radius >= 30)
         {
-            t = smalTimeHeight;
+            heightTime = smalTimeHeight;
         }
         GoTweenConfig goTweenRadius = new GoTweenConfig().floatProp("radius", radius, false);
         goTweenRadius.easeType = GoEaseType.Linear;
         Go.to(CapsuleColliderObj.GetComponent<CapsuleCollider>(), smalTime, goTweenRadius);
 
         GoTweenConfig goTweenHeight = new GoTweenConfig().floatProp("height", length, false);
-        Go.to(CapsuleColliderObj.GetComponent<CapsuleCollider>(), t, goTweenHeight);
+        Go.to(CapsuleColliderObj.GetComponent<CapsuleCollider>(), heightTime, goTweenHeight);
      
     }
 

@@ -239,10 +239,10 @@ public class RainDropBoss : Boss
         newRotateConfig.easeType = GoEaseType.SineInOut;
         // Turns at 60 degrees per second, e.g. 120 degrees takes 2 s. onComplete starts the next
         // turn while the object is active.
-        float _time = angle / 60;
+        float turnTime = angle / 60;
         SimpleBodyRotaion(Mathf.Sign(helpAngle)*120);
         yield return new WaitForSeconds(1);
-        Go.to(transform, _time, newRotateConfig);
+        Go.to(transform, turnTime, newRotateConfig);
     }
 
     private IEnumerator StreamAttack()
@@ -260,8 +260,8 @@ public class RainDropBoss : Boss
         yield return new WaitForSeconds(maxHealth - currentHealth+2);
         GoTweenConfig newScale = new GoTweenConfig().vector3YProp("localScale", 0.1f, false).localPosition(new Vector3(0, 0, 0), false);
         Go.to(WaterStream, 1, newScale);
-        GoTweenConfig newAudio = new GoTweenConfig().floatProp("volume", 0, false).onComplete(e=> { if (gameObject.activeSelf) {Stream.Stop(); } });
-        Go.to(Stream, .5f, newAudio);
+        GoTweenConfig fadeOutConfig = new GoTweenConfig().floatProp("volume", 0, false).onComplete(e=> { if (gameObject.activeSelf) {Stream.Stop(); } });
+        Go.to(Stream, .5f, fadeOutConfig);
         yield return new WaitForSeconds(2);
         curentCorutine = StartCoroutine(FastBombAttack());
         WaterStream.gameObject.SetActive(false);

@@ -24,7 +24,7 @@ public class RandomSoundsAfterTime : MonoBehaviour
     public System.Collections.Generic.List<AudioClip> Win;
     public System.Collections.Generic.List<AudioClip> Lose;
 
-    bool lastB = false;
+    bool lastLowFuel = false;
     public void Init(MainFlowController _mainFlowController)
     {
         this.mainFlowController = _mainFlowController;
@@ -98,11 +98,11 @@ public class RandomSoundsAfterTime : MonoBehaviour
     /// </summary>
     void noFuel(bool b)
     {
-        if (b && lastB!=b)
+        if (b && lastLowFuel!=b)
         {
             PlayAudio(lowFuel[Random.Range(0, lowFuel.Count)]);
         }
-        lastB = b;
+        lastLowFuel = b;
     }
 
     /// <summary>
