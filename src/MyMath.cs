@@ -214,9 +214,9 @@ public class MyMath   {
 		Go.killAllTweensWithTarget (scaleObjTransform);
 			GoTweenConfig conf = new GoTweenConfig ().scale (scaleFactor).onComplete(delegate {
 
-				GoTweenConfig conf1 = new GoTweenConfig ().scale (1);
-				conf1.easeType=GoEaseType.Linear;
-				Go.to (scaleObjTransform, 0.4f, conf1);
+				GoTweenConfig settleConf = new GoTweenConfig ().scale (1);
+				settleConf.easeType=GoEaseType.Linear;
+				Go.to (scaleObjTransform, 0.4f, settleConf);
 				
 			});
 				conf.easeType=GoEaseType.BackIn;

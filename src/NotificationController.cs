@@ -349,13 +349,13 @@ public class NotificationController : MonoBehaviour {
 
 			GoTweenConfig conf = new GoTweenConfig ().scale (1.5f).onComplete (delegate {
 				
-				GoTweenConfig conf2 = new GoTweenConfig ().scale (0.0f).onComplete (delegate {
+				GoTweenConfig shrinkConf = new GoTweenConfig ().scale (0.0f).onComplete (delegate {
 					
 					MyMath.HidePanelOwnColor (CenterImage.transform, 0.5f);
 					CenterImage.gameObject.SetActive (false);
 				});
-				conf2.easeType = GoEaseType.BackOut;
-				Go.to (CenterImage.transform, 0.3f, conf2);
+				shrinkConf.easeType = GoEaseType.BackOut;
+				Go.to (CenterImage.transform, 0.3f, shrinkConf);
 				
 			});
 			if (MusicByType.currentMusicByType != null) {
