@@ -30,9 +30,9 @@ public class EyeSizeController : MonoBehaviour
     void Update()
     {
         Ray ray = new Ray(camera.position, camera.forward);
-        // The ray reaches 100 units, but hits beyond maxRayDistance count as misses.
-        RaycastHit[] hits = Physics.RaycastAll(ray, 100);
-        float closestHit = 100;
+        // The ray reaches defDistance units, but hits beyond maxRayDistance count as misses.
+        RaycastHit[] hits = Physics.RaycastAll(ray, defDistance);
+        float closestHit = defDistance;
         bool hitted = false;
         foreach (RaycastHit hit in hits)
         {
