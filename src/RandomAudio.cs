@@ -30,14 +30,14 @@ public class RandomAudio : MonoBehaviour {
 
     public void PlayNewRandom()
     {
-        bool ifClip=true;
+        bool canPlay=true;
         if (dontPlayBeforeLastFinish)
         {
             // With the flag set, a call made while a clip is still playing does nothing.
-            ifClip = !audio.isPlaying;
+            canPlay = !audio.isPlaying;
             
         }
-        if(ifClip)
+        if(canPlay)
         {
             // The new pick may repeat the previous clip.
             audio.clip = clips[Random.Range(0, clips.Count)];

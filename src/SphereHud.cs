@@ -27,10 +27,9 @@ public class SphereHud : MonoBehaviour
 
     void RemakeUI()
     {
-        float calcAngle = newValue;
         // Clamped to 0..1, then mapped from badHealthAngle at 0 to goodHealthAngle at 1; bad -90
         // and good 90 at 0.5 give 0.
-        healthImage.rectTransform.localRotation = Quaternion.Euler(0, 0, Mathf.Min(Mathf.Max(calcAngle, 0), 1) * (goodHealthAngle - badHealthAngle) + badHealthAngle);
+        healthImage.rectTransform.localRotation = Quaternion.Euler(0, 0, Mathf.Min(Mathf.Max(newValue, 0), 1) * (goodHealthAngle - badHealthAngle) + badHealthAngle);
     }
 
 	private bool working;
